@@ -1,0 +1,53 @@
+using System;
+using OGLEngine.Math;
+using static OGLEngine.Math.Functions;
+
+namespace OGLEngine.Util
+{
+	/// <summary>
+	/// X, Y, Z and W do not follow the animation by themselves. AssignVectorToTransition sets
+	/// targets, and AssignTransitionToVector must be called to copy the current values in.
+	/// </summary>
+	public class TransVector4D : Vector4D, IDisposable
+	{
+		private readonly TransitionArray transition;
+
+		public TransVector4D(Engine engine, double duration, Vector4D initValue, bool separate = false, Gradient1D gradient = null)
+		{
+			transition = new TransitionArray(engine, duration, separate, gradient, initValue.X, initValue.Y, initValue.Z, initValue.W);
+			
+			AssignTransitionToVector();
+		}
+		
+		public void Abort()
+		{
+			transition.Abort();
+		}
+			
+		public TransVector4D AssignTransitionToVector()
+		{
+			// Current values are narrowed from double to float.
+			Assign((float) transition[0], (float) transition[1], (float) transition[2], (float) transition[3]);
+			return this;
+		}
+
+		public TransVector4D AssignVectorToTransition()
+		{
+			transition[0] = X;
+			transition[1] = Y;
+			transition[2] = Z;
+			transition[3] = W;
+			return this;
+		}
+		
+		public void CompleteInstantly()
+		{
+			transition.CompleteInstantly();
+		}
+		
+		public void Dispose()
+		{
+			transition.Dispose();
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace Zallevia.Sequencer.PlcCommunication.Communication.Tasks
+{
+    /// <summary>
+    /// Cyclic task base class.
+    /// </summary>
+    public class CyclicTask
+    {
+
+    }
+}

@@ -1,0 +1,12 @@
+using Zallevia.Sequencer.Entities.Logic.Enums;
+using Microsoft.Practices.Prism.PubSubEvents;
+
+namespace Zallevia.Sequencer.Shared.Events
+{
+    /// <summary>
+    /// Payload is the ArgumentTypes kind of resource to delete.
+    /// </summary>
+    public class DeleteResourceEvent : PubSubEvent<ArgumentTypes>
+    {
+    }
+}
