@@ -1080,7 +1080,7 @@ namespace Zallevia.Windows.OpenSave
                 {
                     if (j > 1)
                     {
-                        sequence.AddSequence(null);
+                        sequence.AddSequence();
                     }
                 }
 

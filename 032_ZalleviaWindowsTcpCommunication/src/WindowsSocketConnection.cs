@@ -138,7 +138,7 @@ namespace Zallevia.Windows.Tcp.Communication
             {
                 this.ConnectionState = ConnectionState.Disconnected;
                 // The error event fires before Disconnect raises ConnectionStateChanged.
-                this.ConnectionError?.Invoke(this, ConnectionErrorType.ConnectTimeout);
+                this.ConnectionError?.Invoke(this, ConnectionErrorType.NoResponseFromPlc);
                 Disconnect();
             }
         }
@@ -184,7 +184,7 @@ namespace Zallevia.Windows.Tcp.Communication
                      errorState.HasFlag(SocketError.Shutdown))
             {
                 this.ConnectionState = ConnectionState.Disconnected;
-                this.ConnectionError?.Invoke(this, ConnectionErrorType.ConnectTimeout);
+                this.ConnectionError?.Invoke(this, ConnectionErrorType.NoResponseFromPlc);
                 Disconnect();
                 return null;
             }
@@ -264,7 +264,7 @@ namespace Zallevia.Windows.Tcp.Communication
             } 
             catch (Exception e) 
             { 
-                this.ConnectionError?.Invoke(this,ConnectionErrorType.ConnectFailed);
+                this.ConnectionError?.Invoke(this,ConnectionErrorType.ConnectionDenied);
                 connectionState.ConnectionCallBack.Invoke(false);
                 Console.WriteLine(e.ToString()); 
             }

@@ -1,7 +1,6 @@
 using System;
 using Zallevia.Sequencer.Entities.Events;
 using Zallevia.Sequencer.Entities.Logic.Enums;
-using Zallevia.Sequencer.Entities.Logic.Struct;
 
 namespace Zallevia.Sequencer.Entities.Interface
 {

@@ -28,7 +28,7 @@ namespace Zallevia.Sequencer.Entities.Logic
         /// <summary>
         /// Creates a new instance of the CommandType class.
         /// </summary>
-        public CommandType(string name, int index, int subIndex, bool hasValue)
+        public CommandType(string name, int index, int subIndex, bool hasValue = true)
         {
             // All four values are set only here. The get-only properties mean an instance never
             // changes after construction.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using OGLEngine.Math;
-using OGLEngine.Private;
 using OGLEngine.Util;
 
 namespace OGLEngine.Entities

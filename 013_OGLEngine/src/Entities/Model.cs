@@ -1,7 +1,6 @@
 using OGLEngine.Math;
 using OGLEngine.Mesh;
 using OGLEngine.Native;
-using OGLEngine.Private;
 
 namespace OGLEngine.Entities
 {

@@ -1,7 +1,6 @@
 using System;
 using OGLEngine.Math;
 using OGLEngine.Native;
-using OGLEngine.Private;
 
 namespace OGLEngine.Entities
 {

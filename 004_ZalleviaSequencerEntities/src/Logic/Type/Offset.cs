@@ -2,7 +2,6 @@ using System;
 using Zallevia.Sequencer.Entities.Events;
 using Zallevia.Sequencer.Entities.Interface;
 using Zallevia.Sequencer.Entities.Logic.Enums;
-using Zallevia.Sequencer.Entities.Logic.Struct;
 
 namespace Zallevia.Sequencer.Entities.Logic.Type
 {
