@@ -80,7 +80,7 @@ namespace Zallevia.Sequencer.ServicePlcCommunication.Service
                 if (success)
                 {
                     // Each successful connect starts a new thread. It runs until the state leaves
-                    // Connected/Timeout, a read returns null, or Finalize is called.
+                    // Connected/Reconnecting, a read returns null, or Finalize is called.
                     _plcMessageThread = new Thread(MessageLoop);
                     _plcMessageThread.Start();
                 }
@@ -299,16 +299,16 @@ namespace Zallevia.Sequencer.ServicePlcCommunication.Service
         {
             while (_appEnded == false)
             {
-                // Any state other than Connected or Timeout ends the thread. Only a later
+                // Any state other than Connected or Reconnecting ends the thread. Only a later
                 // successful Connect starts a new one.
-                if (_tcpConnection.ConnectionState != ConnectionState.Connected && _tcpConnection.ConnectionState != ConnectionState.Timeout)
+                if (_tcpConnection.ConnectionState != ConnectionState.Connected && _tcpConnection.ConnectionState != ConnectionState.Reconnecting)
                 {
                     return;
                 }
 
-                if (_tcpConnection.ConnectionState == ConnectionState.Timeout)
+                if (_tcpConnection.ConnectionState == ConnectionState.Reconnecting)
                 {
-                    // During Timeout nothing is sent or read. The state is polled every 500 ms
+                    // During Reconnecting nothing is sent or read. The state is polled every 500 ms
                     // until it changes or Finalize is called.
                     Thread.Sleep(500);
                     continue;

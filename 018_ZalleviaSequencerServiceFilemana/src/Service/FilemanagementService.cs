@@ -271,11 +271,11 @@ namespace Zallevia.Sequencer.ServiceFilemanagement.Service
             Dictionary<InstructionTypes, List<string>> commandArgumetTypeList = new Dictionary<InstructionTypes, List<string>>();
             // This list instance is the same one Equal and Unequal use in commandArgumentList, so
             // changing it changes both.
-            commandArgumetTypeList.Add(InstructionTypes.Conditional, sourcetypesMove);
+            commandArgumetTypeList.Add(InstructionTypes.Compare, sourcetypesMove);
             commandArgumetTypeList.Add(InstructionTypes.Logic,
                     new List<string>());
-            commandArgumetTypeList.Add(InstructionTypes.Execute, targettypesMove);
-            commandArgumetTypeList.Add(InstructionTypes.Let, targettypesLet);
+            commandArgumetTypeList.Add(InstructionTypes.Operation, targettypesMove);
+            commandArgumetTypeList.Add(InstructionTypes.AfterOperation, targettypesLet);
 
             //Conditional
             CommandType conditionalJumpEQ = new CommandType("Equal", 20, 1, true);
@@ -341,10 +341,10 @@ namespace Zallevia.Sequencer.ServiceFilemanagement.Service
             Dictionary<InstructionTypes, List<CommandType>> commandTypeList = new Dictionary<InstructionTypes,
                     List<CommandType>>
                 {
-                    { InstructionTypes.Conditional, conditionalCommandTypeList },
+                    { InstructionTypes.Compare, conditionalCommandTypeList },
                     { InstructionTypes.Logic, logicCommandTypeList },
-                    { InstructionTypes.Execute, executeCommandTypeList },
-                    { InstructionTypes.Let, letCommandTypeList }
+                    { InstructionTypes.Operation, executeCommandTypeList },
+                    { InstructionTypes.AfterOperation, letCommandTypeList }
                 };
 
             //resources
@@ -497,11 +497,11 @@ namespace Zallevia.Sequencer.ServiceFilemanagement.Service
             List<string> targettypesLet = new List<string> { "Output", "Flag", "Integer", "Real", "Timer" };
 
             Dictionary<InstructionTypes, List<string>> commandArgumetTypeList = new Dictionary<InstructionTypes, List<string>>();
-            commandArgumetTypeList.Add(InstructionTypes.Conditional, sourcetypesMove);
+            commandArgumetTypeList.Add(InstructionTypes.Compare, sourcetypesMove);
             commandArgumetTypeList.Add(InstructionTypes.Logic,
                     new List<string>());
-            commandArgumetTypeList.Add(InstructionTypes.Execute, targettypesMove);
-            commandArgumetTypeList.Add(InstructionTypes.Let, targettypesLet);
+            commandArgumetTypeList.Add(InstructionTypes.Operation, targettypesMove);
+            commandArgumetTypeList.Add(InstructionTypes.AfterOperation, targettypesLet);
 
             //Conditional
             CommandType conditionalJumpEQ = new CommandType("Equal", 20, 1, true);
@@ -566,10 +566,10 @@ namespace Zallevia.Sequencer.ServiceFilemanagement.Service
             Dictionary<InstructionTypes, List<CommandType>> commandTypeList = new Dictionary<InstructionTypes,
                     List<CommandType>>
                 {
-                    { InstructionTypes.Conditional, conditionalCommandTypeList },
+                    { InstructionTypes.Compare, conditionalCommandTypeList },
                     { InstructionTypes.Logic, logicCommandTypeList },
-                    { InstructionTypes.Execute, executeCommandTypeList },
-                    { InstructionTypes.Let, letCommandTypeList }
+                    { InstructionTypes.Operation, executeCommandTypeList },
+                    { InstructionTypes.AfterOperation, letCommandTypeList }
                 };
 
             //resources

@@ -54,12 +54,12 @@ namespace Zallevia.Sequencer.ServiceProjects.Service
             // Dictionary.Add throws on a repeated key, so each InstructionTypes value may appear
             // only once here.
             Dictionary<InstructionTypes, List<string>> instructionDatatypeTable = new Dictionary<InstructionTypes, List<string>>();
-            instructionDatatypeTable.Add(InstructionTypes.Common, firstOperatorArguments);
-            // Compare takes no argument datatypes, so it maps to an empty list rather than being
+            instructionDatatypeTable.Add(InstructionTypes.Compare, firstOperatorArguments);
+            // Logic takes no argument datatypes, so it maps to an empty list rather than being
             // left out.
-            instructionDatatypeTable.Add(InstructionTypes.Compare, new List<string>());
-            instructionDatatypeTable.Add(InstructionTypes.Command, resultArguments);
-            instructionDatatypeTable.Add(InstructionTypes.Arithmetic, secondOperatorArguments);
+            instructionDatatypeTable.Add(InstructionTypes.Logic, new List<string>());
+            instructionDatatypeTable.Add(InstructionTypes.Operation, resultArguments);
+            instructionDatatypeTable.Add(InstructionTypes.AfterOperation, secondOperatorArguments);
 
             //*command Types
             CommandType commandEqual = new CommandType("Equal", 20, 1, true);
@@ -98,10 +98,10 @@ namespace Zallevia.Sequencer.ServiceProjects.Service
 
             Dictionary<InstructionTypes, List<CommandType>> commandTable = new Dictionary<InstructionTypes, List<CommandType>>
             {
-                {InstructionTypes.Common, instructionsCommon},
-                {InstructionTypes.Compare, instructionsCompare},
-                {InstructionTypes.Command, instructionsCommand},
-                {InstructionTypes.Arithmetic, instructionsArithmetic}
+                {InstructionTypes.Compare, instructionsCommon},
+                {InstructionTypes.Logic, instructionsCompare},
+                {InstructionTypes.Operation, instructionsCommand},
+                {InstructionTypes.AfterOperation, instructionsArithmetic}
             };
 
             //*try with datatypes datatypeArguments

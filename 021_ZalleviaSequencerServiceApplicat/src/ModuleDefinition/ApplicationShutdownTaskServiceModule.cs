@@ -13,6 +13,8 @@ namespace Zallevia.Sequencer.ServiceApplicationShutdownTask.ModuleDefinition
     [Module(ModuleName = ModuleName, OnDemand = false)]
     public class ApplicationShutdownTaskServiceModule : ModuleBase
     {
+        public const string ModuleName = "ApplicationShutdownTaskServiceModule";
+
         /// <summary>
         /// Constructor
         /// </summary>
