@@ -393,10 +393,11 @@ namespace Zallevia.Windows.OpenSave
                     if (lineParts[0] == "9")
                     {
                         // int.Parse drops leading zeros, so index 03 names Cnc_3.cnc, the same
-                        // form the writer uses. A missing entry throws here outside the try and
+                        // form the writer uses. The text goes into slot index-1, where the writer
+                        // looks for Cnc_<index>. A missing entry throws here outside the try and
                         // reaches the caller.
                         reader = new StreamReader(arch.GetEntry("Cnc_" + int.Parse(lineParts[1]) + ".cnc").Open());
-                        dataCnc[indCnc-1] = reader.ReadToEnd();
+                        dataCnc[int.Parse(lineParts[1]) - 1] = reader.ReadToEnd();
                         indCnc++;
                     }
                 }
@@ -828,6 +829,8 @@ namespace Zallevia.Windows.OpenSave
             project.ResourceTable.GetArgumentList("Cnc", out cnc);
             ResourceType position;
             project.ResourceTable.GetArgumentList("Position", out position);
+            ResourceType pallete;
+            project.ResourceTable.GetArgumentList("Pallete", out pallete);
             CoordinateType offsets;
             project.CoordinateTable.GetArguments("Offset", out offsets);
 
@@ -970,6 +973,51 @@ namespace Zallevia.Windows.OpenSave
                         if (argumentType.Index == Int32.Parse(allParts[1]))
                         {
                             (argumentType as Cnc).Path = "Cnc_" + argumentType.Index;
+                        }
+                    }
+                }
+
+                // One row per grid cell, as ComposeVariableCsvFile writes them: fields 2 and 3 row and
+                // column, 4 and 5 the cell's X and Y, then Z, Vel, Acc, Dec, ZClearance and R.
+                // Cell (1, 1) adds the pallet with its own values, the largest row and column give
+                // the grid size, and cells (2, 1) and (1, 2) give the steps DeltaX and DeltaY.
+                if (allParts[0] == "11")
+                {
+                    short row = Int16.Parse(allParts[2]);
+                    short column = Int16.Parse(allParts[3]);
+                    if (row == 1 && column == 1)
+                    {
+                        pallete.AddArgument(Int32.Parse(allParts[1]), allParts[12].Replace("\r", ""));
+                    }
+
+                    foreach (var argumentType in pallete.ArgumentList)
+                    {
+                        if (argumentType.Index == Int32.Parse(allParts[1]))
+                        {
+                            Pallete pal = argumentType as Pallete;
+                            double x = double.Parse(allParts[4], CultureInfo.InvariantCulture);
+                            double y = double.Parse(allParts[5], CultureInfo.InvariantCulture);
+                            if (row == 1 && column == 1)
+                            {
+                                pal.X = x;
+                                pal.Y = y;
+                                pal.Z = double.Parse(allParts[6], CultureInfo.InvariantCulture);
+                                pal.Vel = double.Parse(allParts[7], CultureInfo.InvariantCulture);
+                                pal.Acc = double.Parse(allParts[8], CultureInfo.InvariantCulture);
+                                pal.Dec = double.Parse(allParts[9], CultureInfo.InvariantCulture);
+                                pal.ZClearance = double.Parse(allParts[10], CultureInfo.InvariantCulture);
+                                pal.R = double.Parse(allParts[11], CultureInfo.InvariantCulture);
+                            }
+                            if (row == 2 && column == 1)
+                            {
+                                pal.DeltaX = x - pal.X;
+                            }
+                            if (row == 1 && column == 2)
+                            {
+                                pal.DeltaY = y - pal.Y;
+                            }
+                            pal.Row = Math.Max(pal.Row, row);
+                            pal.Column = Math.Max(pal.Column, column);
                         }
                     }
                 }
@@ -1321,16 +1369,16 @@ namespace Zallevia.Windows.OpenSave
 
                                 // For inputs, outputs and flags the value is stored as 1 or 0 and
                                 // turned back into "true" or "false", the reverse of what
-                                // ComposeProgramCsvFile writes. The field must then be numeric,
-                                // because an empty field throws. Other types keep the text as
+                                // ComposeProgramCsvFile writes. An empty field (a value that was
+                                // not valid when saved) leaves the value unset. Other types keep the text as
                                 // written.
                                 if (Int32.Parse(parts[2]) == 2 || Int32.Parse(parts[2]) == 3 || Int32.Parse(parts[2]) == 4)
                                 {
-                                    if (Int32.Parse(parts[6]) == 1)
+                                    if (parts[6] == "1")
                                     {
                                         line.FirstCondition.Value = "true";
                                     }
-                                    else if (Int32.Parse(parts[6]) == 0)
+                                    else if (parts[6] == "0")
                                     {
                                         line.FirstCondition.Value = "false";
                                     }
@@ -1348,11 +1396,11 @@ namespace Zallevia.Windows.OpenSave
 
                                 if (Int32.Parse(parts[2]) == 2 || Int32.Parse(parts[2]) == 3 || Int32.Parse(parts[2]) == 4)
                                 {
-                                    if (Int32.Parse(parts[6]) == 1)
+                                    if (parts[6] == "1")
                                     {
                                         line.FirstCondition.Value = "true";
                                     }
-                                    else if (Int32.Parse(parts[6]) == 0)
+                                    else if (parts[6] == "0")
                                     {
                                         line.FirstCondition.Value = "false";
                                     }
@@ -1548,11 +1596,11 @@ namespace Zallevia.Windows.OpenSave
 
                                     if (Int32.Parse(parts[9]) == 2 || Int32.Parse(parts[9]) == 3 || Int32.Parse(parts[9]) == 4)
                                     {
-                                        if (Int32.Parse(parts[13]) == 1)
+                                        if (parts[13] == "1")
                                         {
                                             line.SecondCondition.Value = "true";
                                         }
-                                        else if (Int32.Parse(parts[13]) == 0)
+                                        else if (parts[13] == "0")
                                         {
                                             line.SecondCondition.Value = "false";
                                         }
@@ -1570,11 +1618,11 @@ namespace Zallevia.Windows.OpenSave
 
                                     if (Int32.Parse(parts[9]) == 2 || Int32.Parse(parts[9]) == 3 || Int32.Parse(parts[9]) == 4)
                                     {
-                                        if (Int32.Parse(parts[13]) == 1)
+                                        if (parts[13] == "1")
                                         {
                                             line.SecondCondition.Value = "true";
                                         }
-                                        else if (Int32.Parse(parts[13]) == 0)
+                                        else if (parts[13] == "0")
                                         {
                                             line.SecondCondition.Value = "false";
                                         }
@@ -1770,11 +1818,11 @@ namespace Zallevia.Windows.OpenSave
 
                                 if (Int32.Parse(parts[16]) == 2 || Int32.Parse(parts[16]) == 3 || Int32.Parse(parts[16]) == 4)
                                 {
-                                    if (Int32.Parse(parts[20]) == 1)
+                                    if (parts[20] == "1")
                                     {
                                         line.ThirdCondition.Value = "true";
                                     }
-                                    else if (Int32.Parse(parts[20]) == 0)
+                                    else if (parts[20] == "0")
                                     {
                                         line.ThirdCondition.Value = "false";
                                     }
@@ -1792,11 +1840,11 @@ namespace Zallevia.Windows.OpenSave
 
                                 if (Int32.Parse(parts[16]) == 2 || Int32.Parse(parts[16]) == 3 || Int32.Parse(parts[16]) == 4)
                                 {
-                                    if (Int32.Parse(parts[20]) == 1)
+                                    if (parts[20] == "1")
                                     {
                                         line.ThirdCondition.Value = "true";
                                     }
-                                    else if (Int32.Parse(parts[20]) == 0)
+                                    else if (parts[20] == "0")
                                     {
                                         line.ThirdCondition.Value = "false";
                                     }
@@ -1843,7 +1891,7 @@ namespace Zallevia.Windows.OpenSave
                     if (parts[21] != "")
                     {
                         // Operation group 20: 50 Goto, 51 Call, 52 Exit, 53 Wait Time, 54 Wait
-                        // Signal, 55 Move to Position, 56 CNC Programm. Operations carry no value
+                        // Signal, 55 Move to Position, 57 CNC Programm. Operations carry no value
                         // column, so Value is cleared.
                         if (Int32.Parse(parts[21]) == 20)
                         {
@@ -1891,7 +1939,7 @@ namespace Zallevia.Windows.OpenSave
                                 line.Operation.Value = "";
                             }
 
-                            if (Int32.Parse(parts[22]) == 56)
+                            if (Int32.Parse(parts[22]) == 57)
                             {
                                 line.Operation.CommandType = new CommandType("CNC Programm", Int32.Parse(parts[21]), Int32.Parse(parts[22]), false);
                                 line.Operation.HasValue = false;
@@ -2096,11 +2144,11 @@ namespace Zallevia.Windows.OpenSave
                                 {
                                     line.AfterOperation.ArgumentType = argument;
 
-                                    if (Int32.Parse(parts[33]) == 1)
+                                    if (parts[33] == "1")
                                     {
                                         line.AfterOperation.Value = "true";
                                     }
-                                    else if (Int32.Parse(parts[33]) == 0)
+                                    else if (parts[33] == "0")
                                     {
                                         line.AfterOperation.Value = "false";
                                     }
@@ -2119,11 +2167,11 @@ namespace Zallevia.Windows.OpenSave
                                 {
                                     line.AfterOperation.ArgumentType = argument;
 
-                                    if (Int32.Parse(parts[33]) == 1)
+                                    if (parts[33] == "1")
                                     {
                                         line.AfterOperation.Value = "true";
                                     }
-                                    else if (Int32.Parse(parts[33]) == 0)
+                                    else if (parts[33] == "0")
                                     {
                                         line.AfterOperation.Value = "false";
                                     }
@@ -2142,11 +2190,11 @@ namespace Zallevia.Windows.OpenSave
                                 {
                                     line.AfterOperation.ArgumentType = argument;
 
-                                    if (Int32.Parse(parts[33]) == 1)
+                                    if (parts[33] == "1")
                                     {
                                         line.AfterOperation.Value = "true";
                                     }
-                                    else if (Int32.Parse(parts[33]) == 0)
+                                    else if (parts[33] == "0")
                                     {
                                         line.AfterOperation.Value = "false";
                                     }

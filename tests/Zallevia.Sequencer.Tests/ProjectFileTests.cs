@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Unity;
 using Zallevia.Sequencer.Entities.Logic;
@@ -7,6 +8,7 @@ using Zallevia.Sequencer.Entities.Logic.Type;
 using Zallevia.Sequencer.Entities.ProgramElements;
 using Zallevia.Sequencer.Errors;
 using Zallevia.Sequencer.ServiceFilemanagement.Interface;
+using Zallevia.Sequencer.ServiceProjects.Interface;
 using Xunit;
 
 namespace Zallevia.Sequencer.Tests
@@ -79,6 +81,104 @@ namespace Zallevia.Sequencer.Tests
             Assert.Equal(42, ((Integer)readIntegers.Argument(2)).Value);
             var readPick = (Position)readPositions.Argument(1);
             Assert.Equal(("Pick", 1.5, 2.25, -3.0), (readPick.Name, readPick.X, readPick.Y, readPick.Z));
+        }
+
+        [Fact]
+        public void NewSaveAsOpen()
+        {
+            IUnityContainer container = Start.Services();
+            var files = container.Resolve<IFilemanagementService>();
+            Assert.Equal(FileManagementErrors.Success, files.CreateNewFileLocal(Start.ResourceDefinitionFile(), "Demo", out Project project));
+            Sequence sequence = project.Sequences.Single();
+            Assert.Equal("SubSeq_001", sequence.VisibleName);
+            Assert.Equal("Step 1", sequence.SequenceLines.Single().Tag.Name);
+            project.ResourceTable.GetArgumentList("Input", out ResourceType inputs);
+            project.ResourceTable.GetArgumentList("Output", out ResourceType outputs);
+            project.ResourceTable.GetArgumentList("Integer", out ResourceType integers);
+            Assert.Equal(Enumerable.Range(1, 22).Select(i => "Input " + i), inputs.ArgumentList.Select(a => a.Name));
+            Assert.Equal(12, outputs.ArgumentList.Count());
+            Assert.Equal((5, 256), (integers.Id, integers.MaxIndex));
+            container.Resolve<IProjectService>().AddProject(project);
+            Assert.Contains(project, container.Resolve<IProjectService>().ProjectList.Projects);
+
+            string path = Path.Combine(Start.TempFolder(), "Demo2.fcz");
+            Assert.Equal(FileManagementErrors.Success, files.SaveFile(path, project, false));
+            Assert.Equal(("Demo2", path, true), (project.Name, project.SaveLocation, project.Saved));
+
+            Assert.Equal(FileManagementErrors.Success, files.OpenFile(path, out Project reopened));
+            Assert.Equal("SubSeq_001", reopened.Sequences.Single().VisibleName);
+            Assert.Equal("Step 1", reopened.Sequences.Single().SequenceLines.Single().Tag.Name);
+            Assert.True(reopened.Saved);
+        }
+
+        [Fact]
+        public void ReopenKeepsWhatWasWritten()
+        {
+            var files = Start.Services().Resolve<IFilemanagementService>();
+            files.CreateNewFileLocal(Start.ResourceDefinitionFile(), "Round", out Project project);
+            ResourceTable resources = project.ResourceTable;
+            resources.GetArgumentList("Timer", out ResourceType timers);
+            resources.GetArgumentList("Cnc", out ResourceType cncs);
+            resources.GetArgumentList("Flag", out ResourceType flags);
+            resources.GetArgumentList("Pallete", out ResourceType pallets);
+            for (int i = 1; i <= timers.MaxIndex; i++)
+            {
+                timers.AddArgument(i, "Timer " + i);
+            }
+            string folder = Start.TempFolder();
+            foreach (var (index, text) in new[] { (1, "A"), (2, "B"), (3, "C") })
+            {
+                cncs.AddArgument(index, text);
+                File.WriteAllText(Path.Combine(folder, text + ".cnc"), text);
+                ((Cnc)cncs.Argument(index)).Path = Path.Combine(folder, text + ".cnc");
+            }
+            cncs.DeleteArgument(2);
+            flags.AddArgument(1, "Flag 1");
+            pallets.AddArgument(1, "Tray");
+            var tray = (Pallete)pallets.Argument(1);
+            (tray.Row, tray.Column, tray.X, tray.Y, tray.DeltaX, tray.DeltaY) = (2, 3, 1, 2, 10, 5);
+            (tray.Z, tray.Vel, tray.Acc, tray.Dec, tray.ZClearance, tray.R) = (3, 4, 5, 6, 7, 8);
+            SequenceLine line = project.Sequences.Single().SequenceLines.Single();
+            line.Operation = Parameter(line, InstructionTypes.Operation, "CNC Programm", cncs.Argument(1));
+            line.FirstCondition = Parameter(line, InstructionTypes.Compare, "Equal", flags.Argument(1), "x");
+
+            string path = Path.Combine(folder, "Round.fcz");
+            files.SaveFile(path, project);
+            Assert.Equal(FileManagementErrors.Success, files.OpenFile(path, out Project reopened));
+            string copy = Path.Combine(folder, "Copy.fcz");
+            Assert.Equal(FileManagementErrors.Success, files.SaveFile(copy, reopened));
+
+            reopened.ResourceTable.GetArgumentList("Timer", out ResourceType readTimers);
+            Assert.Equal(32, readTimers.ArgumentList.Count());
+            SequenceLine read = reopened.Sequences.Single().SequenceLines.Single();
+            Assert.Equal(57, read.Operation.CommandType.SubIndex);
+            Assert.Equal(("Cnc", 1), (read.Operation.ArgumentType.ArgumentTypes.ToString(), read.Operation.ArgumentType.Index));
+            Assert.Equal("Flag 1", read.FirstCondition.ArgumentType.Name);
+            using (ZipArchive archive = ZipFile.OpenRead(copy))
+            using (var reader = new StreamReader(archive.GetEntry("Cnc_3.cnc").Open()))
+            {
+                Assert.Equal("C", reader.ReadToEnd());
+            }
+            reopened.ResourceTable.GetArgumentList("Pallete", out ResourceType readPallets);
+            var readTray = (Pallete)readPallets.Argument(1);
+            Assert.Equal(("Tray", 2, 3, 1.0, 2.0, 10.0, 5.0), (readTray.Name, (int)readTray.Row, (int)readTray.Column, readTray.X, readTray.Y, readTray.DeltaX, readTray.DeltaY));
+            Assert.Equal((3.0, 4.0, 5.0, 6.0, 7.0, 8.0), (readTray.Z, readTray.Vel, readTray.Acc, readTray.Dec, readTray.ZClearance, readTray.R));
+        }
+
+        [Fact]
+        public void RejectedSaveKeepsFile()
+        {
+            var files = Start.Services().Resolve<IFilemanagementService>();
+            files.CreateNewFileLocal(Start.ResourceDefinitionFile(), "Keep", out Project project);
+            project.ResourceTable.GetArgumentList("Position", out ResourceType positions);
+            positions.AddArgument(1, "P1");
+            string path = Path.Combine(Start.TempFolder(), "Keep.fcz");
+            files.SaveFile(path, project);
+
+            positions.Argument(1).HasErrorHint = true;
+
+            Assert.Equal(FileManagementErrors.ArgPositionError, files.SaveFile(path, project));
+            Assert.True(File.Exists(path));
         }
     }
 }

@@ -70,9 +70,9 @@ namespace Zallevia.Sequencer.Entities.Logic
         /// </summary>
         public bool AddArgument(int index, string name)
         {
-            // Accepts only 0..MaxIndex-1, so slot 0 can be filled here but MaxIndex cannot; e.g.
-            // MaxIndex 8 allows 0 to 7.
-            if (index >= MaxIndex || index < 0)
+            // Accepts 0..MaxIndex, so the highest index MaxIndex can be filled too; e.g.
+            // MaxIndex 8 allows 0 to 8.
+            if (index > MaxIndex || index < 0)
             {
                 return false;
             }
@@ -85,7 +85,7 @@ namespace Zallevia.Sequencer.Entities.Logic
         /// </summary>
         public bool AddArgument(int index)
         {
-            if (index >= MaxIndex || index < 0)
+            if (index > MaxIndex || index < 0)
             {
                 return false;
             }

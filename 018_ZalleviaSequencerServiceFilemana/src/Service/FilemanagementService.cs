@@ -65,11 +65,11 @@ namespace Zallevia.Sequencer.ServiceFilemanagement.Service
         public FileManagementErrors SaveFile(string path, Project project, bool overwriteFlag = true)
         {
             FileManagementErrors error = MetaFileConverter.SaveProject(path, project);
-            // A failed save deletes whatever is at path. This includes a file that existed before
-            // the call, so a failed overwrite leaves no file at all.
+            // A failed write deletes whatever it left at path. A save refused for an invalid field
+            // returns before any file is touched, so the saved file stays.
             if (error != FileManagementErrors.Ok)
             {
-                if (File.Exists(path))
+                if (error == FileManagementErrors.Error && File.Exists(path))
                 {
                     File.Delete(path);
                 }
