@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 using Zallevia.CustomWindow;
 using Zallevia.DialogService;
-using Zallevia.Prism.Extensions.Commands;
 using Zallevia.Sequencer.Entities.ProgramElements;
 using Zallevia.Sequencer.Errors;
 using Zallevia.Sequencer.PlcCommunication.Communication;
@@ -13,7 +12,6 @@ using Zallevia.Sequencer.ServiceFilemanagement.Interface;
 using Zallevia.Sequencer.ServicePlcCommunication.Interface;
 using Zallevia.Sequencer.ServiceProjects.Interface;
 using Zallevia.Sequencer.ServiceScanNetwork.Interface;
-using Zallevia.Sequencer.Shared.Commands;
 using Zallevia.Sequencer.Shared.Events;
 using Zallevia.Sequencer.UiDialogDownload.ServiceDefinitions;
 using Zallevia.Sequencer.UiDialogUpload.ServiceDefinitions;
@@ -123,11 +121,11 @@ namespace Zallevia.Sequencer.UiToolBar
                 set
                 {
                     SetProperty(ref _controlWriteAccess, value);
-                    // The value is written to the controller's MonitorWrite bit on every
+                    // The value is written to the controller's WriteAccess bit on every
                     // assignment, even when SetProperty finds it unchanged. The connection-state
                     // handler sets this to false for every state other than Connected, so each
                     // such change also sends false to the controller.
-                    _plcCommunicationService.SetSequencerControlWordState(SequencerControlWord.MonitorWrite, _controlWriteAccess);
+                    _plcCommunicationService.SetSequencerControlWordState(SequencerControlWord.WriteAccess, _controlWriteAccess);
 
                 }
             }
@@ -165,7 +163,7 @@ namespace Zallevia.Sequencer.UiToolBar
                 SaveCommand = new DelegateCommand(SaveProjectCommandExecute);
                 SaveAsCommand = new DelegateCommand(SaveAsCommandExecute);
 
-                // Connect is enabled only in NotConnected; Disconnect, Upload and Download only in
+                // Connect is enabled only in Disconnected; Disconnect, Upload and Download only in
                 // Connected. Any other connection state value disables all four. The handler for
                 // ConnectionStateChanged re-evaluates them.
                 ConnectCommand = new DelegateCommand(ConnectCommandExecute,PlcConnectionNotEstablished);
@@ -527,7 +525,7 @@ namespace Zallevia.Sequencer.UiToolBar
                 connectDialog.Owner = Application.Current.MainWindow;
                 connectDialog.ShowDialog();
 
-                if (vm.DialogResult == DialogResult.OK)
+                if (vm.DialogResult == ConnectDialogResult.Connect)
                 {
                     ConnectionConfiguration con = new ConnectionConfiguration();
                     con.ConnectionAddress = vm.IpAddress.ToString();
@@ -675,7 +673,7 @@ namespace Zallevia.Sequencer.UiToolBar
             private bool PlcConnectionNotEstablished()
             {
                 // This is also used as CanExecute for ConnectCommand.
-                return (_plcCommunicationService.ConnectionState == ConnectionState.NotConnected);
+                return (_plcCommunicationService.ConnectionState == ConnectionState.Disconnected);
             }
 
             /// <summary>

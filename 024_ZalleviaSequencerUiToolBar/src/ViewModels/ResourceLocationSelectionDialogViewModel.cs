@@ -2,6 +2,7 @@ namespace Zallevia.Sequencer.UiToolBar.ViewModels
 {
     using System;
     using System.IO;
+    using System.IO.Compression;
 
     using Zallevia.CustomWindow;
     using Zallevia.DialogService;
@@ -108,9 +109,11 @@ namespace Zallevia.Sequencer.UiToolBar.ViewModels
             // Documents\Zallevia\Sequencer\CECC-X-M1.frz.
             this.SelectedLocalPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ResourceSubPath);
 
-            // Only the containing folder is created, not the file. The call does nothing if the
-            // folder already exists.
+            // The containing folder is created if missing, and the resource definition that ships
+            // with the program is zipped into the default file unless that file exists already.
             Directory.CreateDirectory(Path.GetDirectoryName(SelectedLocalPath));
+            if (!File.Exists(SelectedLocalPath))
+                ZipFile.CreateFromDirectory(Path.Combine(AppContext.BaseDirectory, "ResourceDefinition"), SelectedLocalPath);
 
             _dialogService = new ZalleviaDialogService();
             _dialogService.RegisterPotentialOwner(System.Windows.Application.Current.MainWindow);
