@@ -10,6 +10,7 @@ using Zallevia.Sequencer.ServicePlcCommunication.ModuleDefinitions;
 using Zallevia.Sequencer.ServiceProjects.ModuleDefinitions;
 using Zallevia.Sequencer.UiLayoutSequenceContent.ModuleDefinitions;
 using Zallevia.Sequencer.UiMainLayout.ModuleDefinitons;
+using Zallevia.Sequencer.UiSelection.ModuleDefinitions;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
@@ -38,6 +39,7 @@ namespace Zallevia.Sequencer
         public static readonly Type[] ViewModules =
         {
             typeof(UiLayoutSequenceContentRegion),
+            typeof(UiSelectionModule),
             typeof(UiStatusBarModuleDefinition),
             typeof(UiMainLayoutModule)
         };

@@ -93,7 +93,10 @@ namespace Zallevia.Sequencer.UiSelection.ViewModels
             }
             set
             {
-                SetProperty(ref this._hasFocus, value);
+                if (SetProperty(ref this._hasFocus, value))
+                {
+                    OnPropertyChanged("HasFocusOrIsHovered");
+                }
             }
         }
 
@@ -221,7 +224,7 @@ namespace Zallevia.Sequencer.UiSelection.ViewModels
                     RaiseSelectedSequenceChanged(this.SubSequences.First());
                 }
             }
-            else if (projectChangeEventArgs.ChangeType == ListChangeType.Removed)
+            else if (projectChangeEventArgs.ChangeType == ListChangeType.Deleted)
             {
                 // Removes the node that wraps the removed sequence. The break is required because
                 // the collection is changed while it is being enumerated.
@@ -234,7 +237,7 @@ namespace Zallevia.Sequencer.UiSelection.ViewModels
                     }
                 }
             }
-            else if (projectChangeEventArgs.ChangeType == ListChangeType.Updated)
+            else if (projectChangeEventArgs.ChangeType == ListChangeType.Update)
             {
                 foreach (var subSequence in this.SubSequences)
                 {

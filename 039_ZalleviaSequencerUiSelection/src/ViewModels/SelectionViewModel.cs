@@ -127,7 +127,7 @@ namespace Zallevia.Sequencer.UiSelection.ViewModels
                 this.Projects.Add(vm);
                 vm.SelectionChangeRequestEvent += ProjectViewModelOnSelectionChangeRequestEvent;
             }
-            else if (projectListChangeEventArgs.ChangeType == Entities.Events.ListChangeType.Removed)
+            else if (projectListChangeEventArgs.ChangeType == Entities.Events.ListChangeType.Deleted)
             {
                 // The break is required because the collection is changed while it is being
                 // enumerated.
@@ -140,7 +140,7 @@ namespace Zallevia.Sequencer.UiSelection.ViewModels
                     }
                 }
             }
-            else if (projectListChangeEventArgs.ChangeType == Entities.Events.ListChangeType.Updated)
+            else if (projectListChangeEventArgs.ChangeType == Entities.Events.ListChangeType.Update)
             {
                 foreach (var projectItemViewModel in this.Projects)
                 {

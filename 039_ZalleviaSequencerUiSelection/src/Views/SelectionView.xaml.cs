@@ -1,8 +1,10 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Zallevia.Sequencer.UiSelection.Views
 {
     using Microsoft.Practices.Prism.Mvvm;
+    using Zallevia.Sequencer.UiSelection.ViewModels;
 
     public partial class SelectionView : UserControl, IView
     {
@@ -12,6 +14,15 @@ namespace Zallevia.Sequencer.UiSelection.Views
 
             // Prism sets the DataContext to the view model it resolves by naming convention.
             ViewModelLocationProvider.AutoWireViewModelChanged(this);
+        }
+
+        /// <summary>
+        /// TreeView.SelectedItem cannot be bound, so the selected node is handed to the view model
+        /// here.
+        /// </summary>
+        private void TreeViewOnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            ((SelectionViewModel)DataContext).SelectedItem = e.NewValue as ITreeViewItem;
         }
     }
 }
