@@ -10,6 +10,7 @@ using Zallevia.Sequencer.ServicePlcCommunication.ModuleDefinitions;
 using Zallevia.Sequencer.ServiceProjects.ModuleDefinitions;
 using Zallevia.Sequencer.UiLayoutSequenceContent.ModuleDefinitions;
 using Zallevia.Sequencer.UiMainLayout.ModuleDefinitons;
+using Zallevia.Sequencer.UiSequence.ModuleDefinitions;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
@@ -37,6 +38,7 @@ namespace Zallevia.Sequencer
         /// </summary>
         public static readonly Type[] ViewModules =
         {
+            typeof(UiSequencesModule),
             typeof(UiLayoutSequenceContentRegion),
             typeof(UiStatusBarModuleDefinition),
             typeof(UiMainLayoutModule)

@@ -132,9 +132,9 @@ namespace Zallevia.Sequencer.Entities.ProgramElements
 
         public EntitiesErrors AddSequence(string namingHint=null)
         {
-            // The next index is the count of filled slots plus one. For example, three lines give
-            // index 4.
-            int index = _sequenceLines.Count(s => s != null) + 1;
+            // The next index is the slot after the highest used one. For example, lines 1 and 3
+            // give index 4.
+            int index = Math.Max(1, Array.FindLastIndex(_sequenceLines, s => s != null) + 1);
             // An index equal to MaxSequenceLines is still accepted, because the array has one slot
             // more.
             if (index > MaxSequenceLines)
@@ -188,8 +188,8 @@ namespace Zallevia.Sequencer.Entities.ProgramElements
         }
 
         /// <summary>
-        /// Unsubscribes first, so the removed line no longer marks the sequence unsaved. The line
-        /// must have a Tag, because its label is deleted from the "Label" list.
+        /// Unsubscribes first, so the removed line no longer marks the sequence unsaved. The label
+        /// of a labelled line is deleted from the "Label" list.
         /// </summary>
         public void DeleteModule(SequenceLine sequenceLine)
         {
@@ -199,7 +199,10 @@ namespace Zallevia.Sequencer.Entities.ProgramElements
                 _sequenceLines[sequenceLine.Index] = null;
                 ResourceType resourceType;
                 _resourceTable.GetArgumentList("Label", out resourceType);
-                resourceType.DeleteArgument(sequenceLine.Tag.Index);
+                if (sequenceLine.Tag != null)
+                {
+                    resourceType.DeleteArgument(sequenceLine.Tag.Index);
+                }
             }
 
             FireListUpdated(ListChangeType.Deleted, sequenceLine);

@@ -383,11 +383,8 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             get
             {
                 if (SelectedConditionResource == null) return false;
-                // Constant counts as a number here, so its value is parsed like the other numeric
-                // types.
-                if (SelectedConditionResource.Model?.ArgumentTypes == ArgumentTypes.Int16 ||
-                    SelectedConditionResource.Model?.ArgumentTypes == ArgumentTypes.Single ||
-                    SelectedConditionResource.Model?.ArgumentTypes == ArgumentTypes.Constant) return true;
+                if (SelectedConditionResource.Model?.ArgumentTypes == ArgumentTypes.Integer ||
+                    SelectedConditionResource.Model?.ArgumentTypes == ArgumentTypes.Real) return true;
                 return false;
             }
         }
@@ -397,9 +394,9 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             get
             {
                 if (SelectedConditionResource == null) return false;
-                if (SelectedConditionResource.Model?.ArgumentTypes == ArgumentTypes.Boolean ||
-                    SelectedConditionResource.Model?.ArgumentTypes == ArgumentTypes.DiscreteInput ||
-                    SelectedConditionResource.Model?.ArgumentTypes == ArgumentTypes.DiscreteOutput) return true;
+                if (SelectedConditionResource.Model?.ArgumentTypes == ArgumentTypes.Flag ||
+                    SelectedConditionResource.Model?.ArgumentTypes == ArgumentTypes.Input ||
+                    SelectedConditionResource.Model?.ArgumentTypes == ArgumentTypes.Output) return true;
                 return false;
             }
         }
@@ -633,7 +630,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                 {
                     if (_model.FirstCondition.ArgumentType != null)
                     {
-                        comparators = _model.Table.GetCommands(InstructionTypes.Condition,
+                        comparators = _model.Table.GetCommands(InstructionTypes.Compare,
                             _model.FirstCondition.ArgumentType);
                     }
                 }
@@ -641,7 +638,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                 {
                     if (_model.SecondCondition.ArgumentType != null)
                     {
-                        comparators = _model.Table.GetCommands(InstructionTypes.Condition,
+                        comparators = _model.Table.GetCommands(InstructionTypes.Compare,
                             _model.SecondCondition.ArgumentType);
                     }
                 }
@@ -649,7 +646,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                 {
                     if (_model.ThirdCondition.ArgumentType != null)
                     {
-                        comparators = _model.Table.GetCommands(InstructionTypes.Condition,
+                        comparators = _model.Table.GetCommands(InstructionTypes.Compare,
                             _model.ThirdCondition.ArgumentType);
                     }
                 }
@@ -665,7 +662,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             }
             else
             {
-                foreach (var comparator in _model.Table.GetCommands(InstructionTypes.Condition))
+                foreach (var comparator in _model.Table.GetCommands(InstructionTypes.Compare))
                 {
                     Comparators.Add(new LogicComparatorComboBoxItem(comparator));
                 }
@@ -764,7 +761,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             }
             else
             {
-                _resourceTypes = _model.Table.GetResources(InstructionTypes.Condition);
+                _resourceTypes = _model.Table.GetResources(InstructionTypes.Compare);
 
                 foreach (var resourceType in _resourceTypes)
                 {
@@ -829,7 +826,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             var resourceType = sender as ResourceType;
             if (_resourceTypesDict.ContainsKey(resourceType.Types))
             {
-                if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Insert)
+                if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Added)
                 {
                     InsertResourceViewModel(_resourceTypesDict[resourceType.Types],
                         resourceTypeChangeEventArgs.ArgumentType);
@@ -839,7 +836,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                     RaisePropertyChanged(nameof(ConditionResources));
                     ValidateResource(nameof(SelectedConditionResource));
                 }
-                else if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Remove)
+                else if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Deleted)
                 {
                     RemoveResourceViewModel(_resourceTypesDict[resourceType.Types],
                         resourceTypeChangeEventArgs.ArgumentType);

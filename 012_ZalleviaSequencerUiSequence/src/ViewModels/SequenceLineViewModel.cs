@@ -301,9 +301,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             {
                 if (SetProperty(ref _selectedOperationResourceType, value))
                 {
-                    // Both value and _model.Operation are dereferenced, so this setter needs a
-                    // non-null item while an operation exists.
-                    _model.Operation.ArgumentType = value.Model;
+                    if (_model.Operation != null) _model.Operation.ArgumentType = value?.Model;
                     ValidateOperationResourceSelection(_selectedOperationResourceType);
                 }
             }
@@ -368,9 +366,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             {
                 if (SetProperty(ref _selectedAfterOperationResourceType, value))
                 {
-                    // Both value and _model.AfterOperation are dereferenced, so this setter needs
-                    // a non-null item while an after-operation exists.
-                    _model.AfterOperation.ArgumentType = value.Model;
+                    if (_model.AfterOperation != null) _model.AfterOperation.ArgumentType = value?.Model;
                     OnPropertyChanged(() => SelectedAfterOperationResourceHasValueIsNumber);
                     OnPropertyChanged(() => SelectedAfterOperationResourceHasValueIsBoolean);
                     ValidateAfterOperationResourceSelection(_selectedAfterOperationResourceType);
@@ -395,7 +391,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
         }
 
         /// <summary>
-        /// PWidth counts as a number and PINValue as a boolean. The two flags test disjoint
+        /// Timer counts as a number and Flag as a boolean. The two flags test disjoint
         /// argument types, so at most one is true. Both also require the after-operation command's
         /// Model.HasValue.
         /// </summary>
@@ -408,9 +404,9 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                     return false;
                 }
                 return SelectedAfterOperationType.Model.HasValue
-                       && (SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.DOUBLE
-                           || SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.INT
-                           || SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.PWidth);
+                       && (SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.Real
+                           || SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.Integer
+                           || SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.Timer);
             }
         }
 
@@ -424,9 +420,9 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                     return false;
                 }
                 return SelectedAfterOperationType.Model.HasValue
-                       && (SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.DIGITALINPUT ||
-                           SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.DIGITALOUTPUT ||
-                           SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.PINValue);
+                       && (SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.Input ||
+                           SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.Output ||
+                           SelectedAfterOperationResourceType.Model.ArgumentTypes == ArgumentTypes.Flag);
             }
         }
 
@@ -482,7 +478,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                 {
                     // Spaces are stripped before parsing, so "1 000" is read as 1000.
                     value = value.Replace(" ", "");
-                    if (_model.AfterOperation.ArgumentType.Id == (int)ArgumentTypes.DOUBLE)
+                    if (_model.AfterOperation.ArgumentType.Id == (int)ArgumentTypes.Real)
                     {
                         // validate numeric input
                         if (ValidateAfterOperationValue(value, out float newValue))
@@ -512,9 +508,9 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                             OnPropertyChanged(() => AfterOperationValue);
                         }
                     }
-                    // INT values go through the short validator, so the accepted range is
+                    // Integer values go through the short validator, so the accepted range is
                     // -32768..32767, and "40000" restores the previous value.
-                    if (_model.AfterOperation.ArgumentType.Id == (int)ArgumentTypes.INT)
+                    if (_model.AfterOperation.ArgumentType.Id == (int)ArgumentTypes.Integer)
                     {
                         if (ValidateShortValue(value, out short newValue))
                         {
@@ -538,7 +534,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                         }
 
                     }
-                    if (_model.AfterOperation.ArgumentType.Id == (int)ArgumentTypes.PWidth)
+                    if (_model.AfterOperation.ArgumentType.Id == (int)ArgumentTypes.Timer)
                     {
                         // negative values are not allowed
                         if (value.Contains("-"))
@@ -785,7 +781,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
         private void UpdateLogicConditionTypes()
         {
             LogicConnectionTypes.Clear();
-            var logicCommands = _model.Table.GetCommands(InstructionTypes.LOGIC);
+            var logicCommands = _model.Table.GetCommands(InstructionTypes.Logic);
 
             foreach (var command in logicCommands)
             {
@@ -800,7 +796,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
         {
             OperationTypes.Clear();
             OperationTypes.Add(new CommandTypeComboBoxItem(null));
-            var operationCommands = _model.Table.GetCommands(InstructionTypes.OPERATION);
+            var operationCommands = _model.Table.GetCommands(InstructionTypes.Operation);
 
             foreach (var command in operationCommands)
             {
@@ -812,7 +808,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
         {
             AfterOperationTypes.Clear();
             AfterOperationTypes.Add(new CommandTypeComboBoxItem(null));
-            var afterOperationCommands = _model.Table.GetCommands(InstructionTypes.AFTERPARAM);
+            var afterOperationCommands = _model.Table.GetCommands(InstructionTypes.AfterOperation);
 
             foreach (var command in afterOperationCommands)
             {
@@ -821,7 +817,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
         }
 
         /// <summary>
-        /// Same steps as UpdateOperationResources, but without the SEQUENCE and LINE exclusions.
+        /// Same steps as UpdateOperationResources, but without the Program and Label exclusions.
         /// </summary>
         private void UpdateAfterOperationResources()
         {
@@ -965,16 +961,16 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                     resourceType.ResourceTypeChange += OnResourceTypeOperationChange;
                     foreach (var resource in resourceType.ArgumentList)
                     {
-                        // SEQUENCE resources leave out the parent sequence's own index and index
-                        // 1. LINE resources below leave out this line's own index.
-                        if (resource.ArgumentTypes == ArgumentTypes.SEQUENCE)
+                        // Program resources leave out the parent sequence's own index and index
+                        // 1. Label resources below leave out this line's own index.
+                        if (resource.ArgumentTypes == ArgumentTypes.Program)
                         {
                             if (resource.Index == _parentSequence.Index || resource.Index == 1)
                             {
                                 continue;
                             }
                         }
-                        if (resource.ArgumentTypes == ArgumentTypes.LINE)
+                        if (resource.ArgumentTypes == ArgumentTypes.Label)
                         {
                             if (resource.Index == Model.Index)
                             {
@@ -1013,8 +1009,8 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
         }
 
         /// <summary>
-        /// Types that are not in the current groups are ignored. APPEND and DELETE republish the
-        /// list and revalidate, because the selection error depends on availability. UPDATE
+        /// Types that are not in the current groups are ignored. Added and Deleted republish the
+        /// list and revalidate, because the selection error depends on availability. Update
         /// refreshes the existing item in place.
         /// </summary>
         private void OnResourceTypeAfterOperationChange(object sender, ResourceTypeChangeEventArgs resourceTypeChangeEventArgs)
@@ -1027,21 +1023,21 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             {
                 return;
             }
-            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.APPEND)
+            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Added)
             {
                 InsertResourceViewModel(_resourceArgumentTypesAfterOperation[changedResourceType.Types], resourceTypeChangeEventArgs.ArgumentType);
                 OnPropertyChanged("AfterOperationResourceTypes");
                 OnPropertyChanged(() => AfterOperationResourceAvailable);
                 ValidateAfterOperationResourceSelection(_selectedAfterOperationResourceType, "SelectedAfterOperationResourceType");
             }
-            else if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.DELETE)
+            else if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Deleted)
             {
                 RemoveResourceViewModel(_resourceArgumentTypesAfterOperation[changedResourceType.Types], resourceTypeChangeEventArgs.ArgumentType);
                 OnPropertyChanged("AfterOperationResourceTypes");
                 OnPropertyChanged(() => AfterOperationResourceAvailable);
                 ValidateAfterOperationResourceSelection(_selectedAfterOperationResourceType, "SelectedAfterOperationResourceType");
             }
-            else if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.UPDATE)
+            else if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Update)
             {
                 UpdateResourceViewModel(_resourceArgumentTypesAfterOperation[changedResourceType.Types], resourceTypeChangeEventArgs.ArgumentType);
             }
@@ -1058,21 +1054,21 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             {
                 return;
             }
-            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.APPEND)
+            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Added)
             {
                 InsertResourceViewModel(_resourceArgumentTypesOperation[changedResourceType.Types], resourceTypeChangeEventArgs.ArgumentType);
                 OnPropertyChanged("OperationResourceTypes");
                 OnPropertyChanged(() => OperationResourceAvailable);
                 ValidateOperationResourceSelection(_selectedOperationResourceType, "SelectedOperationResourceType");
             }
-            else if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.DELETE)
+            else if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Deleted)
             {
                 RemoveResourceViewModel(_resourceArgumentTypesOperation[changedResourceType.Types], resourceTypeChangeEventArgs.ArgumentType);
                 OnPropertyChanged("OperationResourceTypes");
                 OnPropertyChanged(() => OperationResourceAvailable);
                 ValidateOperationResourceSelection(_selectedOperationResourceType, "SelectedOperationResourceType");
             }
-            else if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.UPDATE)
+            else if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Update)
             {
                 UpdateResourceViewModel(_resourceArgumentTypesOperation[changedResourceType.Types], resourceTypeChangeEventArgs.ArgumentType);
             }

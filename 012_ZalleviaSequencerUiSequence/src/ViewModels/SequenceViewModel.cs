@@ -154,12 +154,12 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
 
         private void SelectedSeqenceOnSequenceChange(object sender, SequenceChangeEventArgs sequenceChangeEventArgs)
         {
-            if (sequenceChangeEventArgs.ChangeType == ListChangeType.Add)
+            if (sequenceChangeEventArgs.ChangeType == ListChangeType.Added)
             {
                 // A new line is always appended as the last row.
                 AddSequenceLineViewModel(sequenceChangeEventArgs.SequenceLine, SequenceLines.Count + 1);
             }
-            else if (sequenceChangeEventArgs.ChangeType == ListChangeType.Remove)
+            else if (sequenceChangeEventArgs.ChangeType == ListChangeType.Deleted)
             {
                 DeleteSequenceLineViewModel(sequenceChangeEventArgs.SequenceLine);
             }

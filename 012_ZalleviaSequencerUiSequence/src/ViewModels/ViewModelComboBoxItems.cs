@@ -221,7 +221,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
         public string DisplayString { get; set; }
         public ArgumentTypes? ResourceType { get; set; }
 
-        public ResourceTypeFilterComboBoxItem(string displayString, ArgumentTypes? resourceType)
+        public ResourceTypeFilterComboBoxItem(string displayString, ArgumentTypes? resourceType = null)
         {
             DisplayString = displayString;
             ResourceType = resourceType;
