@@ -10,6 +10,15 @@ using Zallevia.Sequencer.ServicePlcCommunication.ModuleDefinitions;
 using Zallevia.Sequencer.ServiceProjects.ModuleDefinitions;
 using Zallevia.Sequencer.UiLayoutSequenceContent.ModuleDefinitions;
 using Zallevia.Sequencer.UiMainLayout.ModuleDefinitons;
+using Zallevia.Sequencer.UiResourceInfoDialog.ModuleDefinitions;
+using Zallevia.Sequencer.UiResources.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesCnc.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesFlags.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesInputs.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesIntegers.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesOutputs.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesReals.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesTimers.ModuleDefinitions;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
@@ -28,7 +37,8 @@ namespace Zallevia.Sequencer
             typeof(ProjectsModule),
             typeof(FilemanagementModule),
             typeof(PlcCommunicationModule),
-            typeof(ApplicationShutdownTaskServiceModule)
+            typeof(ApplicationShutdownTaskServiceModule),
+            typeof(UiResourceInfoDialogModule)
         };
 
         /// <summary>
@@ -37,6 +47,14 @@ namespace Zallevia.Sequencer
         /// </summary>
         public static readonly Type[] ViewModules =
         {
+            typeof(UiResourcesOutputsModule),
+            typeof(UiResourcesIntegersModule),
+            typeof(UiResourcesFlagsModule),
+            typeof(UiResourcesCncsModule),
+            typeof(UiResourcesRealsModule),
+            typeof(UiResourcesInputsModule),
+            typeof(UiResourcesTimersModule),
+            typeof(UiResourcesModule),
             typeof(UiLayoutSequenceContentRegion),
             typeof(UiStatusBarModuleDefinition),
             typeof(UiMainLayoutModule)

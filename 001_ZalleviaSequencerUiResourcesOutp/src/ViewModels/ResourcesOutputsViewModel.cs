@@ -129,8 +129,8 @@ namespace Zallevia.Sequencer.UiResourcesOutputs.ViewModels
 		private void AddCommandExcute()
 		{
 		    int outputIndexNumber = 0;
-		    // No row is added here; the resource type's Add change event adds it.
-		    _resourceType.AddArgument(ref outputIndexNumber);
+		    // No row is added here; the resource type's Added change event adds it.
+		    _resourceType.AddArgument(out outputIndexNumber);
 		}
 
         private void DeleteCommandExecute()
@@ -193,7 +193,7 @@ namespace Zallevia.Sequencer.UiResourcesOutputs.ViewModels
                 SetupCurrentSelectableOutputValues();
                 _selectedProjectResourceTable = _selectedProject.ResourceTable;
                 // Replaces _resourceType with the new project's output resource type.
-                _selectedProjectResourceTable.GetArgumentList(nameof(Output), ref _resourceType);
+                _selectedProjectResourceTable.GetArgumentList(nameof(Output), out _resourceType);
 
                 var outputs = _resourceType.ArgumentList;
                 Console.WriteLine("arguments "+ outputs.Count());
@@ -215,14 +215,14 @@ namespace Zallevia.Sequencer.UiResourcesOutputs.ViewModels
         /// </summary>
         private void ResourceTypeOnResourceTypeChange(object senderObject, ResourceTypeChangeEventArgs resourceTypeChangeEventArgs)
         {
-            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Add)
+            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Added)
             {
                 AddOutputViewModel((Output)resourceTypeChangeEventArgs.ArgumentType, _resourceType);
                 UpdateCurrentSelectableOutputValues();
                 UpdateDisplayNumbering();
             }
 
-            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Delete)
+            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Deleted)
             {
                 RemoveOutputViewModel((Output)resourceTypeChangeEventArgs.ArgumentType);
                 UpdateCurrentSelectableOutputValues();

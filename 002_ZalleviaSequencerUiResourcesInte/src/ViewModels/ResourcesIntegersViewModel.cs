@@ -147,7 +147,7 @@ namespace Zallevia.Sequencer.UiResourcesIntegers.ViewModels
 			}
 
 			//Integer removed
-			if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Removed)
+			if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Deleted)
 			{
 				RemoveIntegerViewModel((Integer)resourceTypeChangeEventArgs.ArgumentType);
 				UpdateDisplayNumbering();

@@ -206,6 +206,7 @@ namespace Zallevia.Sequencer.Entities.Logic
                 default:
                     throw new ArgumentOutOfRangeException();
             }
+            FireTypeUpdated(ListChangeType.Update, argumentType);
             return EntitiesErrors.NoError;
         }
 

@@ -86,7 +86,7 @@ namespace Zallevia.Sequencer.UiResourcesFlags.ViewModels
         private void AddCommandExcute()
         {
             var index = 0;
-            _resourceType.AddArgument(ref index);
+            _resourceType.AddArgument(out index);
             Console.WriteLine("index: " + index);
         }
 
@@ -148,7 +148,7 @@ namespace Zallevia.Sequencer.UiResourcesFlags.ViewModels
 				string lsttype = "Flag";
 
 				_selectedProjectResourceTable = _selectedProject.ResourceTable;
-				_selectedProjectResourceTable.GetArgumentList(lsttype, ref _resourceType);
+				_selectedProjectResourceTable.GetArgumentList(lsttype, out _resourceType);
 
 				IEnumerable<IArgumentType> argumentList = _resourceType.ArgumentList;
 				Console.WriteLine("arguments " + argumentList.Count());
@@ -172,7 +172,7 @@ namespace Zallevia.Sequencer.UiResourcesFlags.ViewModels
                 AddFlagViewModel((Flag)resourceTypeChangeEventArgs.ArgumentType);
                 UpdateDisplayNumbering();
             }
-            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Removed)
+            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Deleted)
             {
                 RemoveFlagViewModel((Flag)resourceTypeChangeEventArgs.ArgumentType);
                 UpdateDisplayNumbering();

@@ -87,6 +87,9 @@ namespace Zallevia.Sequencer.UiResourceInfoDialog.ViewModels
                 case ArgumentTypes.Timer:
                     InfoHeaderText = LanguageRes.Timer;
                     break;
+                case ArgumentTypes.Cnc:
+                    InfoHeaderText = LanguageRes.Cnc;
+                    break;
                     
             }
 
@@ -118,6 +121,9 @@ namespace Zallevia.Sequencer.UiResourceInfoDialog.ViewModels
                 case ArgumentTypes.Timer:
                     resourcesType = "Timer";
                     break;                    
+                case ArgumentTypes.Cnc:
+                    resourcesType = "Cnc";
+                    break;
             }
 
             ResourceType resourceType;

@@ -88,13 +88,13 @@ namespace Zallevia.Sequencer.UiResources.ViewModels
         /// At most one of these flags is true at a time, and all are false when no type is
         /// selected.
         /// </summary>
-        public bool UiResourcesInputsVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.BOOLINPUT;
-        public bool UiResourcesOutputsVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.BOOLOUTPUT;
-        public bool UiResourcesFlagsVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.FLAG;
-        public bool UiResourcesIntegersVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.INTEGER;
-        public bool UiResourcesRealsVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.REAL;
-        public bool UiResourcesTimersVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.TIMER;
-        public bool UiResourcesCncsVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.CNC;
+        public bool UiResourcesInputsVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.Input;
+        public bool UiResourcesOutputsVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.Output;
+        public bool UiResourcesFlagsVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.Flag;
+        public bool UiResourcesIntegersVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.Integer;
+        public bool UiResourcesRealsVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.Real;
+        public bool UiResourcesTimersVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.Timer;
+        public bool UiResourcesCncsVisible => _selectedResourceType != null && _selectedResourceType.IndexValue == (int)ArgumentTypes.Cnc;
 
 
         public ResourcesViewModel(IEventAggregator eventAggregator, IResourceInfoDialogService resourceInfoDialogService)
@@ -137,34 +137,34 @@ namespace Zallevia.Sequencer.UiResources.ViewModels
                 {
                     switch (resourceType.Types)
                     {
-                        case ArgumentTypes.BOOLINPUT:
+                        case ArgumentTypes.Input:
                             // IndexValue holds the enum value as an int so it can be cast back to
                             // ArgumentTypes when publishing.
-                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.BOOLINPUT,
+                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.Input,
                                     LanguageRes.Input));
                             break;
-                        case ArgumentTypes.BOOLOUTPUT:
-                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.BOOLOUTPUT,
+                        case ArgumentTypes.Output:
+                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.Output,
                                     LanguageRes.Output));
                             break;
-                        case ArgumentTypes.FLAG:
-                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.FLAG,
+                        case ArgumentTypes.Flag:
+                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.Flag,
                                     LanguageRes.Flag));
                             break;
-                        case ArgumentTypes.REAL:
-                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.REAL,
+                        case ArgumentTypes.Real:
+                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.Real,
                                     LanguageRes.Real));
                             break;
-                        case ArgumentTypes.INTEGER:
-                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.INTEGER,
+                        case ArgumentTypes.Integer:
+                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.Integer,
                                     LanguageRes.Integer));
                             break;
-                        case ArgumentTypes.TIMER:
-                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.TIMER,
+                        case ArgumentTypes.Timer:
+                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.Timer,
                                 LanguageRes.Timer));
                             break;
-                        case ArgumentTypes.CNC:
-                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.CNC,
+                        case ArgumentTypes.Cnc:
+                            items.Add(new ResourceTypeComboBoxItem((int)ArgumentTypes.Cnc,
                                 LanguageRes.Cnc));
                             break;
                     }
@@ -245,11 +245,11 @@ namespace Zallevia.Sequencer.UiResources.ViewModels
         {
             if (_selectedProject != null && _selectedResourceType != null && _lastSelectedResource != null)
             {
-                if (_lastSelectedResource.ArgumentTypes == ArgumentTypes.BOOLINPUT)
+                if (_lastSelectedResource.ArgumentTypes == ArgumentTypes.Input)
                 {
                     return _lastSelectedResource.Index > 22;
                 }
-                if (_lastSelectedResource.ArgumentTypes == ArgumentTypes.BOOLOUTPUT)
+                if (_lastSelectedResource.ArgumentTypes == ArgumentTypes.Output)
                 {
                     return _lastSelectedResource.Index > 12;
                 }

@@ -71,9 +71,9 @@ namespace Zallevia.Sequencer.UiResourcesCnc.ViewModels
         private void AddCommandExcute()
         {
             int index = 0;
-            // The new row is not added here; it comes back through the ResourceTypeChange Add
+            // The new row is not added here; it comes back through the ResourceTypeChange Added
             // notification.
-            _resourceType.AddArgument(ref index);
+            _resourceType.AddArgument(out index);
             System.Console.WriteLine("index: " + index);
         }
 
@@ -82,7 +82,7 @@ namespace Zallevia.Sequencer.UiResourcesCnc.ViewModels
             if (_selectedCncListElementViewModel != null)
             {
                 // Deletes by model Index, not by DisplayIndex; the row itself is removed by the
-                // Delete notification.
+                // Deleted notification.
                 _resourceType.DeleteArgument(_selectedCncListElementViewModel.Index);
                 System.Console.WriteLine("index: " + _selectedCncListElementViewModel.Index);
             }
@@ -120,9 +120,9 @@ namespace Zallevia.Sequencer.UiResourcesCnc.ViewModels
             if (_selectedProject != null)
             {
                 _selectedProjectResourceTable = _selectedProject.ResourceTable;
-                // Fills _resourceType through the ref parameter with the "Cnc" entry of the
+                // Fills _resourceType through the out parameter with the "Cnc" entry of the
                 // resource table.
-                _selectedProjectResourceTable.GetArgumentList("Cnc", ref _resourceType);
+                _selectedProjectResourceTable.GetArgumentList("Cnc", out _resourceType);
                 var arguments = _resourceType.ArgumentList;
                 System.Console.WriteLine("arguments " + arguments.Count());
                 _resourceType.ResourceTypeChange += ResourceTypeOnResourceTypeChange;                
@@ -138,14 +138,14 @@ namespace Zallevia.Sequencer.UiResourcesCnc.ViewModels
 
         private void ResourceTypeOnResourceTypeChange(object senderObject, ResourceTypeChangeEventArgs resourceTypeChangeEventArgs)
         {
-            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Add)
+            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Added)
             {
                 // A newly added entry opens the file dialog at once. The command returns at its
                 // first await, so renumbering runs while the dialog is still open.
                 AddCncViewModel((Cnc)resourceTypeChangeEventArgs.ArgumentType).SelectPathCommand.Execute();
                 UpdateDisplayNumbering();
             }
-            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Delete)
+            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Deleted)
             {
                 RemoveCncViewModel((Cnc)resourceTypeChangeEventArgs.ArgumentType);
                 // Closes the gap in numbering: removing the second of 1, 2, 3 leaves 1, 2.

@@ -1,8 +1,6 @@
 using Zallevia.Sequencer.ServiceProjects.Interface;
 using Zallevia.Sequencer.UiResourcesReals.Views;
 using Zallevia.Prism.Base;
-using Zallevia.Sequencer.ServiceStore.Interface;
-using Zallevia.Sequencer.Shared.EventsUi;
 using Zallevia.Sequencer.Shared.Names;
 using Zallevia.Sequencer.UiResourcesReals.ViewModels;
 using Microsoft.Practices.Prism.PubSubEvents;

@@ -9,9 +9,7 @@ using Zallevia.Sequencer.Entities.Logic.Enums;
 using Zallevia.Sequencer.Entities.Logic.Type;
 using Zallevia.Sequencer.Entities.ProgramElements;
 using Zallevia.Sequencer.ServiceProjects.Interface;
-using Zallevia.Sequencer.ServiceStore.Interface;
 using Zallevia.Sequencer.Shared.Events;
-using Zallevia.Sequencer.Shared.EventsUi;
 using Zallevia.Sequencer.Shared.Names;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Commands;
@@ -81,7 +79,7 @@ namespace Zallevia.Sequencer.UiResourcesReals.ViewModels
         {
             int id = 0;
             // No row is added here; the resource type's Added event adds and numbers it.
-            _resourceType.AddArgument(ref id);
+            _resourceType.AddArgument(out id);
             System.Console.WriteLine("index: " + id);
         }
 
@@ -89,7 +87,7 @@ namespace Zallevia.Sequencer.UiResourcesReals.ViewModels
         {
             if (_selectedRealListElementViewModel != null)
             {
-                // The row is removed when the Removed event arrives. Selection is cleared
+                // The row is removed when the Deleted event arrives. Selection is cleared
                 // afterwards, even when nothing was selected.
                 _resourceType.DeleteArgument(_selectedRealListElementViewModel.Index);
                 System.Console.WriteLine("index: " + _selectedRealListElementViewModel.Index);
@@ -131,8 +129,8 @@ namespace Zallevia.Sequencer.UiResourcesReals.ViewModels
             {
                 _selectedProjectResourceTable = _selectedProject.ResourceTable;
                 
-                // Fills _resourceType by ref with the Real argument list of the new project.
-                _selectedProjectResourceTable.GetArgumentList(nameof(ArgumentTypes.Real), ref _resourceType);
+                // Fills _resourceType through out with the Real argument list of the new project.
+                _selectedProjectResourceTable.GetArgumentList(nameof(ArgumentTypes.Real), out _resourceType);
                 var args = _resourceType.ArgumentList;
                 System.Console.WriteLine("arguments " + args.Count());
                 _resourceType.ResourceTypeChange += ResourceTypeOnResourceTypeChange;
@@ -156,7 +154,7 @@ namespace Zallevia.Sequencer.UiResourcesReals.ViewModels
                 AddRealViewModel(resourceTypeChangeEventArgs.ArgumentType as Entities.Logic.Type.Real);
                 UpdateDisplayNumbering();
             }
-            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Removed)
+            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Deleted)
             {
                 RemoveRealViewModel(resourceTypeChangeEventArgs.ArgumentType as Entities.Logic.Type.Real);
                 UpdateDisplayNumbering();

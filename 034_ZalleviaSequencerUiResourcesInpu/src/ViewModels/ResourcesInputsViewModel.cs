@@ -1,28 +1,21 @@
-using Zallevia.Sequencer.Entities.EtherCatMachineConfigObjects;
 using Zallevia.Sequencer.Entities.Events;
 using Zallevia.Sequencer.Entities.Logic;
 using Zallevia.Sequencer.Entities.Logic.Enums;
 using Zallevia.Sequencer.Entities.Logic.Type;
 using Zallevia.Sequencer.Entities.ProgramElements;
 using Zallevia.Sequencer.ServiceProjects.Interface;
-using Zallevia.Sequencer.Shared.Enums;
 using Zallevia.Sequencer.Shared.Events;
-using Zallevia.Sequencer.UiSharedHelperClasses.ServiceConectors;
 using Zallevia.Sequencer.UiSharedHelperClasses.Shared;
-using Zallevia.Sequencer.UiSharedHelperClasses.Shared.Behaviors;
-using Zallevia.Sequencer.UiSharedHelperClasses.Shared.Interfaces;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Prism.Regions.Behaviors;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Zallevia.Sequencer.Entities.Interface;
-using Size = Zallevia.Sequencer.Shared.Enums.Size;
 
 namespace Zallevia.Sequencer.UiResourcesInputs.ViewModels
 {
@@ -109,8 +102,8 @@ namespace Zallevia.Sequencer.UiResourcesInputs.ViewModels
         private void AddCommandExcute()
         {
             var input = -1;
-            // The new row is added by the ResourceTypeChange Add event, not here.
-            _resourceType.AddArgument(ref input);
+            // The new row is added by the ResourceTypeChange Added event, not here.
+            _resourceType.AddArgument(out input);
         }
 
         private void DeleteCommandExecute()
@@ -130,11 +123,6 @@ namespace Zallevia.Sequencer.UiResourcesInputs.ViewModels
             if (ArgumentTypes.Input == resourceType)
             {
                 AddCommand.Execute();
-            }
-
-            if (ArgumentTypes.Project == resourceType)
-            {
-                UpdateDisplayNumbering();
             }
         }
 
@@ -201,14 +189,14 @@ namespace Zallevia.Sequencer.UiResourcesInputs.ViewModels
 
         private void ResourceTypeOnResourceTypeChange(object senderObject, ResourceTypeChangeEventArgs resourceTypeChangeEventArgs)
         {
-            if (resourceTypeChangeEventArgs.ChangeType==ListChangeType.Add)
+            if (resourceTypeChangeEventArgs.ChangeType==ListChangeType.Added)
             {
                 AddInputViewModel((Input)resourceTypeChangeEventArgs.ArgumentType, _resourceType);
                 UpdateCurrentSelectableInputValues();
                 UpdateDisplayNumbering();
             }
 
-            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Remove)
+            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Deleted)
             {
                 RemoveInputViewModel((Input)resourceTypeChangeEventArgs.ArgumentType);
                 UpdateCurrentSelectableInputValues();

@@ -2,7 +2,6 @@ using Zallevia.Prism.Base;
 using Zallevia.Sequencer.Shared.Names;
 using Zallevia.Sequencer.UiResourcesTimers.Views;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Prism.Unity;
 using Microsoft.Practices.Unity;
 
 namespace Zallevia.Sequencer.UiResourcesTimers.ModuleDefinitions

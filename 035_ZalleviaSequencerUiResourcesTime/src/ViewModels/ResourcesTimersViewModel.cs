@@ -74,7 +74,7 @@ namespace Zallevia.Sequencer.UiResourcesTimers.ViewModels
             var newIndex = 0;
             // No view model is added here; the new timer arrives through ResourceTypeChange, which
             // appends and renumbers the list.
-            _resourceType.AddArgument(ref newIndex);
+            _resourceType.AddArgument(out newIndex);
             Console.WriteLine("index: " + newIndex);
         }
 
@@ -117,7 +117,7 @@ namespace Zallevia.Sequencer.UiResourcesTimers.ViewModels
             if(_selectedProject != null)
             {
                 _selectedProjectResourceTable = _selectedProject.ResourceTable;
-                _selectedProjectResourceTable.GetArgumentList("Timer", ref _resourceType);
+                _selectedProjectResourceTable.GetArgumentList("Timer", out _resourceType);
 
                 var resArray = _resourceType.ArgumentList;
                 Console.WriteLine("arguments " + resArray.Count());
@@ -135,14 +135,14 @@ namespace Zallevia.Sequencer.UiResourcesTimers.ViewModels
 
         private void ResourceTypeOnResourceTypeChange(object senderObject, ResourceTypeChangeEventArgs resourceTypeChangeEventArgs)
         {
-            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.ArgumentAdded)
+            if (resourceTypeChangeEventArgs.ChangeType == ListChangeType.Added)
             {
                 AddTimerViewModel((Timer)resourceTypeChangeEventArgs.ArgumentType);
                 // Renumbering keeps DisplayIndex at 1..Count; deleting the second of four timers
                 // turns the old 3 and 4 into 2 and 3.
                 UpdateDisplayNumbering();
             }      
-            if(resourceTypeChangeEventArgs.ChangeType == ListChangeType.ArgumentDeleted)
+            if(resourceTypeChangeEventArgs.ChangeType == ListChangeType.Deleted)
             {
                 RemoveTimerViewModel((Timer)resourceTypeChangeEventArgs.ArgumentType);
                 UpdateDisplayNumbering();
