@@ -12,6 +12,15 @@ using Zallevia.Sequencer.UiLayoutSequenceContent.ModuleDefinitions;
 using Zallevia.Sequencer.UiMainLayout.ModuleDefinitons;
 using Zallevia.Sequencer.UiSelection.ModuleDefinitions;
 using Zallevia.Sequencer.UiSequence.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourceInfoDialog.ModuleDefinitions;
+using Zallevia.Sequencer.UiResources.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesCnc.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesFlags.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesInputs.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesIntegers.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesOutputs.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesReals.ModuleDefinitions;
+using Zallevia.Sequencer.UiResourcesTimers.ModuleDefinitions;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
@@ -30,7 +39,8 @@ namespace Zallevia.Sequencer
             typeof(ProjectsModule),
             typeof(FilemanagementModule),
             typeof(PlcCommunicationModule),
-            typeof(ApplicationShutdownTaskServiceModule)
+            typeof(ApplicationShutdownTaskServiceModule),
+            typeof(UiResourceInfoDialogModule)
         };
 
         /// <summary>
@@ -40,6 +50,14 @@ namespace Zallevia.Sequencer
         public static readonly Type[] ViewModules =
         {
             typeof(UiSequencesModule),
+            typeof(UiResourcesOutputsModule),
+            typeof(UiResourcesIntegersModule),
+            typeof(UiResourcesFlagsModule),
+            typeof(UiResourcesCncsModule),
+            typeof(UiResourcesRealsModule),
+            typeof(UiResourcesInputsModule),
+            typeof(UiResourcesTimersModule),
+            typeof(UiResourcesModule),
             typeof(UiLayoutSequenceContentRegion),
             typeof(UiSelectionModule),
             typeof(UiStatusBarModuleDefinition),
