@@ -10,6 +10,9 @@ using Zallevia.Sequencer.ServicePlcCommunication.ModuleDefinitions;
 using Zallevia.Sequencer.ServiceProjects.ModuleDefinitions;
 using Zallevia.Sequencer.UiLayoutSequenceContent.ModuleDefinitions;
 using Zallevia.Sequencer.UiMainLayout.ModuleDefinitons;
+using Zallevia.Sequencer.UiOffsetTable.ModuleDefinitions;
+using Zallevia.Sequencer.UiPallete.ModuleDefinitions;
+using Zallevia.Sequencer.UiPositionTable.ModuleDefinitions;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
@@ -37,6 +40,9 @@ namespace Zallevia.Sequencer
         /// </summary>
         public static readonly Type[] ViewModules =
         {
+            typeof(UiPositionTableModule),
+            typeof(UiOffsetTableModule),
+            typeof(UiPalleteModule),
             typeof(UiLayoutSequenceContentRegion),
             typeof(UiStatusBarModuleDefinition),
             typeof(UiMainLayoutModule)

@@ -131,6 +131,7 @@ namespace Zallevia.Sequencer.UiOffsetTable.ViewModels
                 _offsetZString = "0";
             }
 
+            OnPropertyChanged(() => Model);
             OnPropertyChanged(() => OffsetX);
             OnPropertyChanged(() => OffsetY);
             OnPropertyChanged(() => OffsetZ);

@@ -54,9 +54,9 @@ namespace Zallevia.Sequencer.UiOffsetTable.ViewModels
                 _selectedProject = selectedProject;
                 _selectedProjectCoordinateTable = _selectedProject.CoordinateTable;
                 var argumentOutTypestring = CoordinateTypes.Offset.ToString();
-                // The Offset entry is requested by its enum name; the result comes back in the ref
+                // The Offset entry is requested by its enum name; the result comes back in the out
                 // field.
-                _selectedProjectCoordinateTable.GetArguments(argumentOutTypestring, ref _coordinateType);
+                _selectedProjectCoordinateTable.GetArguments(argumentOutTypestring, out _coordinateType);
             }
             //else is can be still null.
             CoordinateTableViewModel.Update(_coordinateType);

@@ -29,6 +29,8 @@ namespace Zallevia.Sequencer.UiPallete.ViewModels
 
         public void Update(Pallete model)
         {
+            _model = model;
+            OnPropertyChanged(() => Model);
         }
 
         public IEnumerable GetErrors(string propertyName)

@@ -1,3 +1,4 @@
+using Zallevia.Sequencer.Entities.Interface;
 using Zallevia.Sequencer.Entities.Logic;
 using Zallevia.Sequencer.Entities.Logic.Type;
 using Zallevia.Sequencer.Entities.ProgramElements;
@@ -21,10 +22,10 @@ namespace Zallevia.Sequencer.UiPallete.ViewModels
     /// text and writes the number into the model. When the text is rejected, the setter puts the
     /// stored model value back into the text.
     /// </summary>
-    public class PalleteViewModel : BindableBase
+    public class PalleteViewModel : BindableBase, INotifyDataErrorInfo
     {
         /// <summary>
-        /// Receives every pallet argument of a newly selected project through Update.
+        /// Receives the pallet of a newly selected project through Update.
         /// </summary>
         public PalleteTableElementViewModel PalleteTableViewModel { get; set; }
 
@@ -318,22 +319,38 @@ namespace Zallevia.Sequencer.UiPallete.ViewModels
         }
 
         /// <summary>
-        /// Loads the "Pallete" arguments of the project's resource table. Because of ref, the call
-        /// can replace _resourceType itself.
+        /// Shows the first "Pallete" argument of the project's resource table, adding one when the
+        /// project has none. A cleared selection (null) keeps the shown pallet.
         /// </summary>
         private void RecreateViewModel(Project selectedProject)
         {
+            if (selectedProject == null) return;
             this._selectedProject = selectedProject;
             this._selectedProjectResourceTable = this._selectedProject.ResourceTable;
-            this._selectedProjectResourceTable.GetArgumentList("Pallete", ref _resourceType);
+            this._selectedProjectResourceTable.GetArgumentList("Pallete", out _resourceType);
 
-            // Every argument is passed to the table view model, but pal keeps only the last one.
-            // If there are no arguments, pal keeps the pallet of the previous project.
-            foreach (var arg in _resourceType.ArgumentList)
+            IArgumentType arg = _resourceType.ArgumentList.FirstOrDefault();
+            if (arg == null)
             {
-                this.pal = (Pallete)arg;
-                PalleteTableViewModel.Update((Pallete)arg);
+                _resourceType.AddArgument(out arg);
             }
+            this.pal = (Pallete)arg;
+            PalleteTableViewModel.Update(this.pal);
+
+            // The texts are formatted as the setters restore them.
+            this._rowString = pal.Row.ToString();
+            this._columnString = pal.Column.ToString();
+            this._deltaXString = pal.DeltaX.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
+            this._deltaYString = pal.DeltaY.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
+            this._axisXString = pal.X.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
+            this._axisYString = pal.Y.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
+            this._axisZString = pal.Z.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
+            this._velString = pal.Vel.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
+            this._accString = pal.Acc.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
+            this._decString = pal.Dec.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
+            this._clearZString = pal.ZClearance.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
+            this._radiusString = pal.R.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
+            OnPropertyChanged(string.Empty);
         }
 
         #region INotifyDataErrorInfo implementation

@@ -6,7 +6,6 @@ using Zallevia.Sequencer.UiPositionTable.Views;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
-using Microsoft.Practices.ServiceLocation;
 
 namespace Zallevia.Sequencer.UiPositionTable.ModuleDefinitions
 {

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using Zallevia.Prism.Base;
-using Zallevia.Sequencer.Entities.DataTypes;
 using Zallevia.Sequencer.Entities.Interface;
 using Zallevia.Sequencer.Entities.Logic;
 using Zallevia.Sequencer.Entities.Logic.Type;
@@ -167,11 +166,10 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
             {
                 return;
             }
-            // AddArgument fills positionIndex with a 1-based index. The matching row must already
-            // have been appended by the Added event, and rows must stay in ArgumentList order. For
-            // example, index 3 means three MoveNext calls to reach the third argument, and
-            // Positions[2] is its row.
-            _resourceType.AddArgument(ref positionIndex);
+            // AddArgument fills positionIndex with the lowest free 1-based index, so every lower
+            // slot is taken: index 3 means three MoveNext calls to reach the new argument. Its row
+            // has already been appended by the Added event.
+            _resourceType.AddArgument(out positionIndex);
             var positionEnumerator = _resourceType.ArgumentList.GetEnumerator();
             for (int i = 0; i < positionIndex; ++i)
             {
@@ -181,16 +179,16 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
             currentPosition.X = position.X;
             currentPosition.Y = position.Y;
             currentPosition.Z = position.Z;
-            // The model was written directly, bypassing the row setters, so the row's display
-            // strings must be refreshed here.
-            Positions[positionIndex-1].Update();
+            // The model was written directly, bypassing the row setters, so the display strings of
+            // its row must be refreshed here.
+            Positions.First(p => p.Model == currentPosition).Update();
         }
 
         private void AddCommandExcute()
         {
             int positionIndex = 0;
             // The new row appears through the ResourceTypeChange Added event, not here.
-            _resourceType?.AddArgument(ref positionIndex);
+            _resourceType?.AddArgument(out positionIndex);
             Console.WriteLine("index: " + positionIndex);
         }
 
@@ -199,7 +197,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
             if (_selectedPositionViewModel != null)
             {
                 Console.WriteLine("index: " + _selectedPositionViewModel.Index);
-                // The row is removed by the Removed event. The selection is cleared afterwards, so
+                // The row is removed by the Deleted event. The selection is cleared afterwards, so
                 // listeners receive false and -1.
                 _resourceType?.DeleteArgument(_selectedPositionViewModel.Index);
             }
@@ -265,7 +263,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
 
             // GetArgumentList fills _resourceType by reference. It must be non-null afterwards,
             // because the next lines use it.
-            _selectedProjectResourceTable.GetArgumentList("Position", ref _resourceType);
+            _selectedProjectResourceTable.GetArgumentList("Position", out _resourceType);
             var arguments = _resourceType.ArgumentList;
             Console.WriteLine("arguments " + arguments.Count());
             _resourceType.ResourceTypeChange += ResourceTypeOnResourceTypeChange;
@@ -284,7 +282,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
         }
 
         /// <summary>
-        /// Only Added and Removed changes affect the list; all other change types are ignored.
+        /// Only Added and Deleted changes affect the list; all other change types are ignored.
         /// </summary>
         private void ResourceTypeOnResourceTypeChange(object senderObject, Entities.Events.ResourceTypeChangeEventArgs resourceTypeChangeEventArgs)
         {
@@ -293,7 +291,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
                 AddPositionViewModel((Position) resourceTypeChangeEventArgs.ArgumentType);
             }
 
-            if (resourceTypeChangeEventArgs.ChangeType == Entities.Events.ListChangeType.Removed)
+            if (resourceTypeChangeEventArgs.ChangeType == Entities.Events.ListChangeType.Deleted)
             {
                 RemovePositionViewModel((Position)resourceTypeChangeEventArgs.ArgumentType);
             }

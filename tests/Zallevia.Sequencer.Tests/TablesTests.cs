@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using Microsoft.Practices.Prism.PubSubEvents;
+using Unity;
+using Zallevia.Sequencer.Entities.Logic;
+using Zallevia.Sequencer.Entities.Logic.Type;
+using Zallevia.Sequencer.Entities.ProgramElements;
+using Zallevia.Sequencer.Errors;
+using Zallevia.Sequencer.ServiceFilemanagement.Interface;
+using Zallevia.Sequencer.Shared.Events;
+using Zallevia.Sequencer.UiOffsetTable.ViewModels;
+using Zallevia.Sequencer.UiPallete.ViewModels;
+using Xunit;
+
+namespace Zallevia.Sequencer.Tests
+{
+    /// <summary>
+    /// The offset and pallet tabs (the position table's view model needs WPF: followed by reading).
+    /// </summary>
+    public class TablesTests
+    {
+        private static Project NewProject(IFilemanagementService files, string name)
+        {
+            Assert.Equal(FileManagementErrors.Ok, files.CreateNewFileLocal(Start.ResourceDefinitionFile(), name, out Project project));
+            return project;
+        }
+
+        private static Project SaveAndOpen(IFilemanagementService files, Project project)
+        {
+            string path = Path.Combine(Start.TempFolder(), project.Name + ".fcz");
+            Assert.Equal(FileManagementErrors.Ok, files.SaveFile(path, project));
+            Assert.Equal(FileManagementErrors.Ok, files.OpenFile(path, out Project reopened));
+            return reopened;
+        }
+
+        private static Pallete Pallet(Project project)
+        {
+            project.ResourceTable.GetArgumentList("Pallete", out ResourceType pallets);
+            return (Pallete)pallets.ArgumentList.First();
+        }
+
+        [Fact]
+        public void OffsetEditLandsInProjectAndFile()
+        {
+            IUnityContainer container = Start.Services();
+            var files = container.Resolve<IFilemanagementService>();
+            var vm = container.Resolve<OffsetTableViewModel>();
+            Project project = NewProject(files, "Offset");
+            SaveAndOpen(files, project);
+            var changed = new List<string>();
+            vm.CoordinateTableViewModel.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            container.Resolve<IEventAggregator>().GetEvent<SelectedProjectChangedEvent>().Publish(project);
+            vm.CoordinateTableViewModel.OffsetX = "12.5";
+
+            Assert.Contains("Model", changed);
+            project.CoordinateTable.GetArguments("Offset", out CoordinateType offset);
+            Assert.Equal(12.5, offset.X);
+            Assert.False(project.Saved);
+            SaveAndOpen(files, project).CoordinateTable.GetArguments("Offset", out CoordinateType read);
+            Assert.Equal(12.5, read.X);
+        }
+
+        [Fact]
+        public void PalletShowsAndEditsThePalletOfTheSelectedProject()
+        {
+            IUnityContainer container = Start.Services();
+            var files = container.Resolve<IFilemanagementService>();
+            var selected = container.Resolve<IEventAggregator>().GetEvent<SelectedProjectChangedEvent>();
+            var vm = container.Resolve<PalleteViewModel>();
+            Project a = NewProject(files, "A");
+            Project b = NewProject(files, "B");
+            var changed = new List<string>();
+            vm.PalleteTableViewModel.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            Assert.Null(vm.PalleteTableViewModel.Model);
+
+            selected.Publish(a);
+            Assert.Equal("0", vm.Row);
+            Assert.Same(Pallet(a), vm.PalleteTableViewModel.Model);
+            Assert.Contains("Model", changed);
+            vm.Row = "2";
+            vm.Column = "3";
+            Assert.Equal(((short)2, (short)3), (Pallet(a).Row, Pallet(a).Column));
+
+            selected.Publish(b);
+            Assert.Equal("0", vm.Row);
+            vm.Row = "5";
+            Assert.Equal(5, Pallet(b).Row);
+            Assert.Equal(2, Pallet(a).Row);
+
+            selected.Publish(null);
+            vm.Row = "";
+            Assert.True(((INotifyDataErrorInfo)vm).HasErrors);
+
+            selected.Publish(SaveAndOpen(files, a));
+            Assert.Equal(("2", "3"), (vm.Row, vm.Column));
+        }
+    }
+}
