@@ -21,6 +21,9 @@ using Zallevia.Sequencer.UiResourcesIntegers.ModuleDefinitions;
 using Zallevia.Sequencer.UiResourcesOutputs.ModuleDefinitions;
 using Zallevia.Sequencer.UiResourcesReals.ModuleDefinitions;
 using Zallevia.Sequencer.UiResourcesTimers.ModuleDefinitions;
+using Zallevia.Sequencer.UiOffsetTable.ModuleDefinitions;
+using Zallevia.Sequencer.UiPallete.ModuleDefinitions;
+using Zallevia.Sequencer.UiPositionTable.ModuleDefinitions;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
@@ -58,6 +61,9 @@ namespace Zallevia.Sequencer
             typeof(UiResourcesInputsModule),
             typeof(UiResourcesTimersModule),
             typeof(UiResourcesModule),
+            typeof(UiPositionTableModule),
+            typeof(UiOffsetTableModule),
+            typeof(UiPalleteModule),
             typeof(UiLayoutSequenceContentRegion),
             typeof(UiSelectionModule),
             typeof(UiStatusBarModuleDefinition),
