@@ -8,6 +8,7 @@ using Zallevia.Sequencer.ServiceApplicationShutdownTask.ModuleDefinition;
 using Zallevia.Sequencer.ServiceFilemanagement.ModuleDefinitions;
 using Zallevia.Sequencer.ServicePlcCommunication.ModuleDefinitions;
 using Zallevia.Sequencer.ServiceProjects.ModuleDefinitions;
+using Zallevia.Sequencer.ServiceScanNetwork.ModuleDefinitions;
 using Zallevia.Sequencer.UiLayoutSequenceContent.ModuleDefinitions;
 using Zallevia.Sequencer.UiMainLayout.ModuleDefinitons;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
@@ -28,6 +29,7 @@ namespace Zallevia.Sequencer
             typeof(ProjectsModule),
             typeof(FilemanagementModule),
             typeof(PlcCommunicationModule),
+            typeof(NetworkScanModule),
             typeof(ApplicationShutdownTaskServiceModule)
         };
 

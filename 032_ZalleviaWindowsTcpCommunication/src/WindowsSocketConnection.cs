@@ -252,6 +252,9 @@ namespace Zallevia.Windows.Tcp.Communication
                 {
                     Disconnect(client);
                     _connectionActive = false;
+                    // A refused or failed connect is reported; an aborted one stays silent.
+                    if (!_connectAborted)
+                        this.ConnectionError?.Invoke(this, ConnectionErrorType.ConnectionDenied);
                     connectionState.ConnectionCallBack.Invoke(false);
                     return;
                 }

@@ -1,0 +1,14 @@
+using System;
+
+namespace Zallevia.Scan.GenericMulticast
+{
+    public class ScannedDeviceEventArgs : EventArgs
+    {
+        public ScannedDeviceEventArgs(ScanInformationVar device)
+        {
+            Device = device;
+        }
+
+        public ScanInformationVar Device { get; }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Net;
+using Xunit;
+using Zallevia.Stubs;
+
+namespace Zallevia.Sequencer.Tests
+{
+    /// <summary>
+    /// One PLC stand-in (stubs/PlcStandIn) on 127.0.0.2 for every test class of the "PLC"
+    /// collection; its FTP root is a new temp folder. Test classes join with
+    /// <c>[Collection(PlcCollection.Name)]</c> and take the fixture in their constructor.
+    /// </summary>
+    public sealed class PlcStandInFixture : IDisposable
+    {
+        /// <summary>
+        /// The stand-in's address: scan reply, TCP 4444, telnet 23 and FTP 21.
+        /// </summary>
+        public const string Address = "127.0.0.2";
+
+        private readonly PlcStandIn _plc = new PlcStandIn();
+
+        public PlcStandInFixture()
+        {
+            Root = Start.TempFolder();
+            _plc.Start(IPAddress.Parse(Address), Root);
+        }
+
+        /// <summary>
+        /// The FTP root folder (the PLC's "/").
+        /// </summary>
+        public string Root { get; }
+
+        /// <summary>
+        /// ffx/codesys/prj/sequencer/app: the project on the PLC, empty at start.
+        /// </summary>
+        public string AppFolder => Path.Combine(Root, "ffx", "codesys", "prj", "sequencer", "app");
+
+        /// <summary>
+        /// ffx/codesys/prj/sequencer/res: the 13 resource CSVs that ship with the program.
+        /// </summary>
+        public string ResFolder => Path.Combine(Root, "ffx", "codesys", "prj", "sequencer", "res");
+
+        public void Dispose()
+        {
+            _plc.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The tests that talk to the PLC stand-in; they share its ports, so they run one after another.
+    /// </summary>
+    [CollectionDefinition(Name)]
+    public sealed class PlcCollection : ICollectionFixture<PlcStandInFixture>
+    {
+        public const string Name = "PLC";
+    }
+}
