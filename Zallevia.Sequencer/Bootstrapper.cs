@@ -26,6 +26,7 @@ using Zallevia.Sequencer.UiOffsetTable.ModuleDefinitions;
 using Zallevia.Sequencer.UiPallete.ModuleDefinitions;
 using Zallevia.Sequencer.UiPositionTable.ModuleDefinitions;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
+using Zallevia.Sequencer.UiTeach.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
 {
@@ -64,6 +65,7 @@ namespace Zallevia.Sequencer
             typeof(UiResourcesTimersModule),
             typeof(UiResourcesModule),
             typeof(UiPositionTableModule),
+            typeof(UiTeachModule),
             typeof(UiOffsetTableModule),
             typeof(UiPalleteModule),
             typeof(UiLayoutSequenceContentRegion),

@@ -137,14 +137,14 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
         /// <param name="positve">if set to <c>true</c> [positve].</param>
         public void AddJogTask(PlcAxis axis, double vel, double acc, double dec, bool positve)
         {
-            // Each value is multiplied by the integer value of the scale factor, and the cast
-            // truncates toward zero. With a factor of 1000, 2.3456 is sent as 2345. The scaled
-            // value must stay within int range.
+            // Each value is multiplied by the integer value of the scale factor and rounded to the
+            // nearest integer. With a factor of 1000, 2.3456 is sent as 2346. The scaled value
+            // must stay within int range.
             _plcTaskQueue.Enqueue(new Tasks.JogTask
             {
-                Vel = (int)(vel * (int)_valueScaleFactor),
-                Acc = (int)(acc * (int)_valueScaleFactor),
-                Dec = (int)(dec * (int)_valueScaleFactor),
+                Vel = (int)System.Math.Round(vel * (int)_valueScaleFactor),
+                Acc = (int)System.Math.Round(acc * (int)_valueScaleFactor),
+                Dec = (int)System.Math.Round(dec * (int)_valueScaleFactor),
                 Axis = (Axis)axis,
                 Positive = positve
             });
@@ -179,12 +179,12 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
         {
             _plcTaskQueue.Enqueue(new Tasks.DriveToPositionTask
             {
-                TargetPositionX = (int)(posX * (int)_valueScaleFactor),
-                TargetPositionY = (int)(posY * (int)_valueScaleFactor),
-                TargetPositionZ = (int)(posZ * (int)_valueScaleFactor),
-                Vel = (int)(vel * (int)_valueScaleFactor),
-                Acc = (int)(acc * (int)_valueScaleFactor),
-                Dec = (int)(dec * (int)_valueScaleFactor),
+                TargetPositionX = (int)System.Math.Round(posX * (int)_valueScaleFactor),
+                TargetPositionY = (int)System.Math.Round(posY * (int)_valueScaleFactor),
+                TargetPositionZ = (int)System.Math.Round(posZ * (int)_valueScaleFactor),
+                Vel = (int)System.Math.Round(vel * (int)_valueScaleFactor),
+                Acc = (int)System.Math.Round(acc * (int)_valueScaleFactor),
+                Dec = (int)System.Math.Round(dec * (int)_valueScaleFactor),
                 AdditionalAxis = AdditionalAxis.None
             });
         }
@@ -202,10 +202,10 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
             // sends 1 × factor for vel and acc and -1 × factor for dec.
             _plcTaskQueue.Enqueue(new Tasks.DriveToPositionTask
             {
-                TargetPositionX = (int)(posX * (int)_valueScaleFactor),
-                TargetPositionY = (int)(posY * (int)_valueScaleFactor),
-                TargetPositionZ = (int)(posZ * (int)_valueScaleFactor),
-                TargetPositionA = (int)(posA * (int)_valueScaleFactor),
+                TargetPositionX = (int)System.Math.Round(posX * (int)_valueScaleFactor),
+                TargetPositionY = (int)System.Math.Round(posY * (int)_valueScaleFactor),
+                TargetPositionZ = (int)System.Math.Round(posZ * (int)_valueScaleFactor),
+                TargetPositionA = (int)System.Math.Round(posA * (int)_valueScaleFactor),
                 AdditionalAxis = AdditionalAxis.A
             });
         }
@@ -222,11 +222,11 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
         {
             _plcTaskQueue.Enqueue(new Tasks.DriveToPositionTask
             {
-                TargetPositionX = (int)(posX * (int)_valueScaleFactor),
-                TargetPositionY = (int)(posY * (int)_valueScaleFactor),
-                TargetPositionZ = (int)(posZ * (int)_valueScaleFactor),
-                TargetPositionA = (int)(posA * (int)_valueScaleFactor),
-                TargetPositionB = (int)(posB * (int)_valueScaleFactor),
+                TargetPositionX = (int)System.Math.Round(posX * (int)_valueScaleFactor),
+                TargetPositionY = (int)System.Math.Round(posY * (int)_valueScaleFactor),
+                TargetPositionZ = (int)System.Math.Round(posZ * (int)_valueScaleFactor),
+                TargetPositionA = (int)System.Math.Round(posA * (int)_valueScaleFactor),
+                TargetPositionB = (int)System.Math.Round(posB * (int)_valueScaleFactor),
                 AdditionalAxis = AdditionalAxis.A | AdditionalAxis.B
             });
         }
@@ -244,12 +244,12 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
         {
             _plcTaskQueue.Enqueue(new Tasks.DriveToPositionTask
             {
-                TargetPositionX = (int)(posX * (int)_valueScaleFactor),
-                TargetPositionY = (int)(posY * (int)_valueScaleFactor),
-                TargetPositionZ = (int)(posZ * (int)_valueScaleFactor),
-                TargetPositionA = (int)(posA * (int)_valueScaleFactor),
-                TargetPositionB = (int)(posB * (int)_valueScaleFactor),
-                TargetPositionC = (int)(posC * (int)_valueScaleFactor),
+                TargetPositionX = (int)System.Math.Round(posX * (int)_valueScaleFactor),
+                TargetPositionY = (int)System.Math.Round(posY * (int)_valueScaleFactor),
+                TargetPositionZ = (int)System.Math.Round(posZ * (int)_valueScaleFactor),
+                TargetPositionA = (int)System.Math.Round(posA * (int)_valueScaleFactor),
+                TargetPositionB = (int)System.Math.Round(posB * (int)_valueScaleFactor),
+                TargetPositionC = (int)System.Math.Round(posC * (int)_valueScaleFactor),
                 AdditionalAxis = AdditionalAxis.A | AdditionalAxis.B | AdditionalAxis.C
             });
         }
@@ -265,10 +265,10 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
         {
             _plcTaskQueue.Enqueue(new Tasks.DriveToPositionTask
             {
-                TargetPositionX = (int)(posX * (int)_valueScaleFactor),
-                TargetPositionY = (int)(posY * (int)_valueScaleFactor),
-                TargetPositionZ = (int)(posZ * (int)_valueScaleFactor),
-                TargetPositionA = (int)(posU * (int)_valueScaleFactor),
+                TargetPositionX = (int)System.Math.Round(posX * (int)_valueScaleFactor),
+                TargetPositionY = (int)System.Math.Round(posY * (int)_valueScaleFactor),
+                TargetPositionZ = (int)System.Math.Round(posZ * (int)_valueScaleFactor),
+                TargetPositionA = (int)System.Math.Round(posU * (int)_valueScaleFactor),
                 AdditionalAxis = AdditionalAxis.U
             });
         }
@@ -285,11 +285,11 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
         {
             _plcTaskQueue.Enqueue(new Tasks.DriveToPositionTask
             {
-                TargetPositionX = (int)(posX * (int)_valueScaleFactor),
-                TargetPositionY = (int)(posY * (int)_valueScaleFactor),
-                TargetPositionZ = (int)(posZ * (int)_valueScaleFactor),
-                TargetPositionA = (int)(posU * (int)_valueScaleFactor),
-                TargetPositionB = (int)(posV * (int)_valueScaleFactor),
+                TargetPositionX = (int)System.Math.Round(posX * (int)_valueScaleFactor),
+                TargetPositionY = (int)System.Math.Round(posY * (int)_valueScaleFactor),
+                TargetPositionZ = (int)System.Math.Round(posZ * (int)_valueScaleFactor),
+                TargetPositionA = (int)System.Math.Round(posU * (int)_valueScaleFactor),
+                TargetPositionB = (int)System.Math.Round(posV * (int)_valueScaleFactor),
                 AdditionalAxis = AdditionalAxis.U | AdditionalAxis.V
             });
         }
@@ -307,12 +307,12 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
         {
             _plcTaskQueue.Enqueue(new Tasks.DriveToPositionTask
             {
-                TargetPositionX = (int)(posX * (int)_valueScaleFactor),
-                TargetPositionY = (int)(posY * (int)_valueScaleFactor),
-                TargetPositionZ = (int)(posZ * (int)_valueScaleFactor),
-                TargetPositionA = (int)(posU * (int)_valueScaleFactor),
-                TargetPositionB = (int)(posV * (int)_valueScaleFactor),
-                TargetPositionC = (int)(posW * (int)_valueScaleFactor),
+                TargetPositionX = (int)System.Math.Round(posX * (int)_valueScaleFactor),
+                TargetPositionY = (int)System.Math.Round(posY * (int)_valueScaleFactor),
+                TargetPositionZ = (int)System.Math.Round(posZ * (int)_valueScaleFactor),
+                TargetPositionA = (int)System.Math.Round(posU * (int)_valueScaleFactor),
+                TargetPositionB = (int)System.Math.Round(posV * (int)_valueScaleFactor),
+                TargetPositionC = (int)System.Math.Round(posW * (int)_valueScaleFactor),
                 AdditionalAxis = AdditionalAxis.U | AdditionalAxis.V | AdditionalAxis.W
             });
         }
@@ -330,12 +330,12 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
         {
             _plcTaskQueue.Enqueue(new Tasks.InchTask
             {
-                Vel = (int)(vel * (int)_valueScaleFactor),
-                Acc = (int)(acc * (int)_valueScaleFactor),
-                Dec = (int)(dec * (int)_valueScaleFactor),
+                Vel = (int)System.Math.Round(vel * (int)_valueScaleFactor),
+                Acc = (int)System.Math.Round(acc * (int)_valueScaleFactor),
+                Dec = (int)System.Math.Round(dec * (int)_valueScaleFactor),
                 Positive = positve,
                 Axis = (Axis)axis,
-                Step = (int)(step * (int)_valueScaleFactor)
+                Step = (int)System.Math.Round(step * (int)_valueScaleFactor)
             });
         }
 
@@ -839,7 +839,7 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
 
                         // A zero step is dropped without reaching the PLC. After scaling that
                         // includes small steps; for example, 0.0004 with a factor of 1000
-                        // truncates to 0.
+                        // rounds to 0.
                         if (_inchTask != null && _inchTask.Step == 0)
                         {
                             _inchTask = null;

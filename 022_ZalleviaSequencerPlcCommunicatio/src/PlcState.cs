@@ -15,6 +15,7 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
         /// setter runs returns those defaults.
         /// </summary>
         private bool _enabled;
+        private bool _isEnabled;
         private bool _isMoving;
         private bool _resetting;
         private bool _pathCorrectionActive;
@@ -150,7 +151,22 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
             }
         }
 
-        public bool IsEnabled { get; internal set; }
+        /// <summary>
+        /// The enabled flag the PLC reports. Raises PropertyEnabled like the request flag Enabled.
+        /// </summary>
+        public bool IsEnabled
+        {
+            get { return _isEnabled; }
+            internal set
+            {
+                if (_isEnabled == value)
+                {
+                    return;
+                }
+                _isEnabled = value;
+                DataChangedEvent?.Invoke(this, DataChangeType.PropertyEnabled);
+            }
+        }
 
         public bool IsMoving
         {

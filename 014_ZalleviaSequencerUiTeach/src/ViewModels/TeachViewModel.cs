@@ -171,13 +171,13 @@ namespace Zallevia.Sequencer.UiTeach.ViewModels
                     // The text is parsed as float and then widened to double, so "0.1" is stored
                     // as about 0.100000001490116, not as the double 0.1.
                     _inchStepValue = newValue;
-                    OnPropertyChanged("DefaultValue");
+                    OnPropertyChanged(nameof(InchStepValue));
                 }
                 else
                 {
                     ValidateDoubleValue(_inchStepValue.ToString(), out newValue);
                     _inchStepValueString = _inchStepValue.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
-                    OnPropertyChanged("DefaultValue");
+                    OnPropertyChanged(nameof(InchStepValue));
                 }
             }
         }
@@ -375,13 +375,13 @@ namespace Zallevia.Sequencer.UiTeach.ViewModels
                 {
                     case OperationMode.ModeInch:
                         {
-                            _plcCommService.Inch(PlcAxis.AxisX,
+                            _plcCommService.Inch(PlcAxis.X,
                             _inchStepValue, VelocityValue, AccelerationValue, DecelerationValue, true);
                         }
                         break;
                     case OperationMode.ModeJog:
                         {
-                            _plcCommService.Jog(PlcAxis.AxisX,
+                            _plcCommService.Jog(PlcAxis.X,
                             VelocityValue, AccelerationValue, DecelerationValue, true);
                         }
                         break;
@@ -413,13 +413,13 @@ namespace Zallevia.Sequencer.UiTeach.ViewModels
                 {
                     case OperationMode.ModeInch:
                         {
-                            _plcCommService.Inch(PlcAxis.AxisX,
+                            _plcCommService.Inch(PlcAxis.X,
                             _inchStepValue, VelocityValue, AccelerationValue, DecelerationValue, false);
                         }
                         break;
                     case OperationMode.ModeJog:
                         {
-                            _plcCommService.Jog(PlcAxis.AxisX,
+                            _plcCommService.Jog(PlcAxis.X,
                             VelocityValue, AccelerationValue, DecelerationValue, false);
                         }
                         break;
@@ -451,13 +451,13 @@ namespace Zallevia.Sequencer.UiTeach.ViewModels
                 {
                     case OperationMode.ModeInch:
                         {
-                            _plcCommService.Inch(PlcAxis.AxisY,
+                            _plcCommService.Inch(PlcAxis.Y,
                             _inchStepValue, VelocityValue, AccelerationValue, DecelerationValue, true);
                         }
                         break;
                     case OperationMode.ModeJog:
                         {
-                            _plcCommService.Jog(PlcAxis.AxisY,
+                            _plcCommService.Jog(PlcAxis.Y,
                             VelocityValue, AccelerationValue, DecelerationValue, true);
                         }
                         break;
@@ -488,13 +488,13 @@ namespace Zallevia.Sequencer.UiTeach.ViewModels
                 {
                     case OperationMode.ModeInch:
                         {
-                            _plcCommService.Inch(PlcAxis.AxisY,
+                            _plcCommService.Inch(PlcAxis.Y,
                             _inchStepValue, VelocityValue, AccelerationValue, DecelerationValue, false);
                         }
                         break;
                     case OperationMode.ModeJog:
                         {
-                            _plcCommService.Jog(PlcAxis.AxisY,
+                            _plcCommService.Jog(PlcAxis.Y,
                             VelocityValue, AccelerationValue, DecelerationValue, false);
                         }
                         break;
@@ -526,13 +526,13 @@ namespace Zallevia.Sequencer.UiTeach.ViewModels
                 {
                     case OperationMode.ModeInch:
                         {
-                            _plcCommService.Inch(PlcAxis.AxisZ,
+                            _plcCommService.Inch(PlcAxis.Z,
                             _inchStepValue, VelocityValue, AccelerationValue, DecelerationValue, true);
                         }
                         break;
                     case OperationMode.ModeJog:
                         {
-                            _plcCommService.Jog(PlcAxis.AxisZ,
+                            _plcCommService.Jog(PlcAxis.Z,
                             VelocityValue, AccelerationValue, DecelerationValue, true);
                         }
                         break;
@@ -564,13 +564,13 @@ namespace Zallevia.Sequencer.UiTeach.ViewModels
                 {
                     case OperationMode.ModeInch:
                         {
-                            _plcCommService.Inch(PlcAxis.AxisZ,
+                            _plcCommService.Inch(PlcAxis.Z,
                             _inchStepValue, VelocityValue, AccelerationValue, DecelerationValue, false);
                         }
                         break;
                     case OperationMode.ModeJog:
                         {
-                            _plcCommService.Jog(PlcAxis.AxisZ,
+                            _plcCommService.Jog(PlcAxis.Z,
                             VelocityValue, AccelerationValue, DecelerationValue, false);
                         }
                         break;
@@ -695,19 +695,19 @@ namespace Zallevia.Sequencer.UiTeach.ViewModels
         {
             switch (opMode)
             { 
-                case OpMode.POINT_TO_POINT: 
+                case OpMode.ModeAdjustPosition: 
                     return "Point to Point";
-                case OpMode.COMMISSIONING:
+                case OpMode.ModeConfig:
                     return "Commissioning"; 
-                case OpMode.HOMING:
+                case OpMode.ModeHome:
                     return "Homing";
-                case OpMode.INCH:
+                case OpMode.ModeInch:
                     return "Step";
-                case OpMode.JOG:
+                case OpMode.ModeJog:
                     return "Jog";
-                case OpMode.RUN_CNC:
+                case OpMode.ModeRunCnc:
                     return "Run CNC";
-                case OpMode.RUN_FROM_FILE:
+                case OpMode.ModeRunCncFile:
                     return "Run CNC from File";
                 default:
                     return "Unknown";
@@ -729,28 +729,28 @@ namespace Zallevia.Sequencer.UiTeach.ViewModels
         private void PlcStateDataChangedEvent(object sender, PlcState.DataChangeType dataChangeType)
         {
 
-            if (dataChangeType == PlcState.DataChangeType.XAxisPositionChanged)
+            if (dataChangeType == PlcState.DataChangeType.PropertyPositionX)
             {
                 CurrentPositionX = _plcCommService.PlcState.PositionX.ToString("0.000").Replace(",", ".");
             }
-            else if (dataChangeType == PlcState.DataChangeType.YAxisPositionChanged)
+            else if (dataChangeType == PlcState.DataChangeType.PropertyPositionY)
             {
                 CurrentPositionY = _plcCommService.PlcState.PositionY.ToString("0.000").Replace(",", ".");
             }
-            else if (dataChangeType == PlcState.DataChangeType.ZAxisPositionChanged)
+            else if (dataChangeType == PlcState.DataChangeType.PropertyPositionZ)
             {
                 CurrentPositionZ = _plcCommService.PlcState.PositionZ.ToString("0.000").Replace(",", ".");
             }
-            else if (dataChangeType == PlcState.DataChangeType.ControlWriteAccessStateChanged)
+            else if (dataChangeType == PlcState.DataChangeType.PropertySequencerWriteAccess)
             {
                 // Write access only follows the PLC value. The private setter keeps the view from
                 // changing it.
                 ControlWriteAccess = _plcCommService.PlcState.SequencerWriteAccess;
             }
-            else if (dataChangeType == PlcState.DataChangeType.IsHomingStateChanged ||
-                     dataChangeType == PlcState.DataChangeType.IsEnabledStateChanged ||
-                     dataChangeType == PlcState.DataChangeType.HomedStateChanged ||
-                     dataChangeType == PlcState.DataChangeType.IsInchingStateChanged)
+            else if (dataChangeType == PlcState.DataChangeType.PropertyIsHoming ||
+                     dataChangeType == PlcState.DataChangeType.PropertyEnabled ||
+                     dataChangeType == PlcState.DataChangeType.PropertyHomed ||
+                     dataChangeType == PlcState.DataChangeType.PropertyIsInching)
             {
                 // The adjustment request is cleared as soon as inching stops, so
                 // IsAdjustingPosition and IsBusy fall back to false.
@@ -810,11 +810,11 @@ namespace Zallevia.Sequencer.UiTeach.ViewModels
             switch (operationMode)
             {
                 case OperationMode.ModeInch:
-                    return OpMode.INCH;
+                    return OpMode.ModeInch;
                 case OperationMode.ModeJog:
-                    return OpMode.JOG;
+                    return OpMode.ModeJog;
                 default:
-                    return OpMode.JOG;
+                    return OpMode.ModeJog;
             }
         }
 
