@@ -26,6 +26,7 @@ using Zallevia.Sequencer.UiOffsetTable.ModuleDefinitions;
 using Zallevia.Sequencer.UiPallete.ModuleDefinitions;
 using Zallevia.Sequencer.UiPositionTable.ModuleDefinitions;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
+using Zallevia.Sequencer.UiCADModel.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
 {
@@ -66,6 +67,7 @@ namespace Zallevia.Sequencer
             typeof(UiPositionTableModule),
             typeof(UiOffsetTableModule),
             typeof(UiPalleteModule),
+            typeof(UiCADModelModule),
             typeof(UiLayoutSequenceContentRegion),
             typeof(UiSelectionModule),
             typeof(UiStatusBarModuleDefinition),

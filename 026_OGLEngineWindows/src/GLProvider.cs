@@ -16,13 +16,13 @@ namespace OGLEngine.Windows
 		{
 			get
 			{
-				return GLType.OpenGL;
+				return GLType.DESKTOP;
 			}
 		}
 
 		public void ActiveTexture(OGLEngine.Native.GLEnum texture)
 		{
-			Gl.ActiveTexture(texture);
+			Gl.ActiveTexture((OpenTK.Graphics.OpenGL.TextureUnit)texture);
 		}
 
 		public void AttachShader(int program, int shader)
@@ -40,22 +40,22 @@ namespace OGLEngine.Windows
 		
 		public void BindBuffer(OGLEngine.Native.GLEnum target, int buffer)
 		{
-			Gl.BindBuffer(target, buffer);
+			Gl.BindBuffer((OpenTK.Graphics.OpenGL.BufferTarget)target, buffer);
 		}
 		
 		public void BindFramebuffer(OGLEngine.Native.GLEnum target, int fbo)
 		{
-			Gl.BindFramebuffer(target, fbo);
+			Gl.BindFramebuffer((OpenTK.Graphics.OpenGL.FramebufferTarget)target, fbo);
 		}
 		
 		public void BindRenderbuffer(OGLEngine.Native.GLEnum target, int rbo)
 		{
-			Gl.BindRenderbuffer(target, rbo);
+			Gl.BindRenderbuffer((OpenTK.Graphics.OpenGL.RenderbufferTarget)target, rbo);
 		}
 		
 		public void BindTexture(OGLEngine.Native.GLEnum target, int texture)
 		{
-			Gl.BindTexture(target, texture);
+			Gl.BindTexture((OpenTK.Graphics.OpenGL.TextureTarget)target, texture);
 		}
 		
 		public void BindVertexArray(int vao)
@@ -68,17 +68,17 @@ namespace OGLEngine.Windows
 		/// </summary>
 		public void BufferData<T>(OGLEngine.Native.GLEnum target, IntPtr size, T[] data, OGLEngine.Native.GLEnum usage) where T:struct
 		{
-			Gl.BufferData<T>(target, size, data, usage);
+			Gl.BufferData<T>((OpenTK.Graphics.OpenGL.BufferTarget)target, size, data, (OpenTK.Graphics.OpenGL.BufferUsageHint)usage);
 		}
 
 		public void BlendFunc(OGLEngine.Native.GLEnum sfactor, OGLEngine.Native.GLEnum dfactor)
 		{
-			Gl.BlendFunc(sfactor, dfactor);
+			Gl.BlendFunc((OpenTK.Graphics.OpenGL.BlendingFactorSrc)sfactor, (OpenTK.Graphics.OpenGL.BlendingFactorDest)dfactor);
 		}
 
 		public void Clear(OGLEngine.Native.GLMask mask)
 		{
-			Gl.Clear(mask);
+			Gl.Clear((OpenTK.Graphics.OpenGL.ClearBufferMask)mask);
 		}
 
 		public void ClearColor(float red, float green, float blue, float alpha)
@@ -103,12 +103,12 @@ namespace OGLEngine.Windows
 		
 		public int CreateShader(OGLEngine.Native.GLEnum shaderType)
 		{
-			return Gl.CreateShader(shaderType);
+			return Gl.CreateShader((OpenTK.Graphics.OpenGL.ShaderType)shaderType);
 		}
 
 		public void CullFace(OGLEngine.Native.GLEnum mode)
 		{
-			Gl.CullFace(mode);
+			Gl.CullFace((OpenTK.Graphics.OpenGL.CullFaceMode)mode);
 		}
 		
 		public void DeleteBuffer(int buffer)
@@ -151,7 +151,7 @@ namespace OGLEngine.Windows
 
 		public void Disable(OGLEngine.Native.GLEnum cap)
 		{
-			Gl.Disable(cap);
+			Gl.Disable((OpenTK.Graphics.OpenGL.EnableCap)cap);
 		}
 		
 		/// <summary>
@@ -162,7 +162,7 @@ namespace OGLEngine.Windows
 		{
 			if (bufs.Length == 1)
 			{
-				Gl.DrawBuffer(bufs[0]);
+				Gl.DrawBuffer((OpenTK.Graphics.OpenGL.DrawBufferMode)bufs[0]);
 			}
 		}
 		
@@ -171,12 +171,12 @@ namespace OGLEngine.Windows
 		/// </summary>
 		public void DrawElements(OGLEngine.Native.GLEnum mode, int count, OGLEngine.Native.GLEnum type, IntPtr indices)
 		{
-			Gl.DrawElements(mode, count, type, indices);
+			Gl.DrawElements((OpenTK.Graphics.OpenGL.PrimitiveType)mode, count, (OpenTK.Graphics.OpenGL.DrawElementsType)type, indices);
 		}
 		
 		public void Enable(OGLEngine.Native.GLEnum cap)
 		{
-			Gl.Enable(cap);
+			Gl.Enable((OpenTK.Graphics.OpenGL.EnableCap)cap);
 		}
 
 		public void EnableVertexAttribArray(int index)
@@ -194,12 +194,12 @@ namespace OGLEngine.Windows
 		
 		public void FramebufferRenderbuffer(OGLEngine.Native.GLEnum target, OGLEngine.Native.GLEnum attachment, OGLEngine.Native.GLEnum renderbuffertarget, int rbo)
 		{
-			Gl.FramebufferRenderbuffer(target, attachment, renderbuffertarget, rbo);
+			Gl.FramebufferRenderbuffer((OpenTK.Graphics.OpenGL.FramebufferTarget)target, (OpenTK.Graphics.OpenGL.FramebufferAttachment)attachment, (OpenTK.Graphics.OpenGL.RenderbufferTarget)renderbuffertarget, rbo);
 		}
 		
 		public void FramebufferTexture2D(OGLEngine.Native.GLEnum target, OGLEngine.Native.GLEnum attachment, OGLEngine.Native.GLEnum texturetarget, int texture, int level)
 		{
-			Gl.FramebufferTexture2D(target, attachment, texturetarget, texture, level);
+			Gl.FramebufferTexture2D((OpenTK.Graphics.OpenGL.FramebufferTarget)target, (OpenTK.Graphics.OpenGL.FramebufferAttachment)attachment, (OpenTK.Graphics.OpenGL.TextureTarget)texturetarget, texture, level);
 		}
 		
 		public int GenBuffer()
@@ -212,7 +212,7 @@ namespace OGLEngine.Windows
 		/// </summary>
 		public void GenerateMipmap(OGLEngine.Native.GLEnum target)
 		{
-			Gl.GenerateMipmap(target);
+			Gl.GenerateMipmap((OpenTK.Graphics.OpenGL.GenerateMipmapTarget)target);
 		}
 		
 		public int GenFramebuffer()
@@ -237,12 +237,12 @@ namespace OGLEngine.Windows
 		
 		public float GetFloat(OGLEngine.Native.GLEnum pname)
 		{
-			return Gl.GetFloat(pname);
+			return Gl.GetFloat((OpenTK.Graphics.OpenGL.GetPName)pname);
 		}
 
 		public int GetInteger(OGLEngine.Native.GLEnum pname)
 		{
-			return Gl.GetInteger(pname);
+			return Gl.GetInteger((OpenTK.Graphics.OpenGL.GetPName)pname);
 		}
 		
 		public string GetProgramInfoLog(int program)
@@ -271,7 +271,7 @@ namespace OGLEngine.Windows
 		
 		public void ReadBuffer(OGLEngine.Native.GLEnum mode)
 		{
-			Gl.ReadBuffer(mode);
+			Gl.ReadBuffer((OpenTK.Graphics.OpenGL.ReadBufferMode)mode);
 		}
 		
 		/// <summary>
@@ -279,12 +279,12 @@ namespace OGLEngine.Windows
 		/// </summary>
 		public void ReadPixels<T>(int x, int y, int width, int height, OGLEngine.Native.GLEnum format, OGLEngine.Native.GLEnum type, T[] pixels) where T:struct
 		{
-			Gl.ReadPixels<T>(x, y, width, height, format, type, pixels);
+			Gl.ReadPixels<T>(x, y, width, height, (OpenTK.Graphics.OpenGL.PixelFormat)format, (OpenTK.Graphics.OpenGL.PixelType)type, pixels);
 		}
 		
 		public void RenderbufferStorage(OGLEngine.Native.GLEnum target, OGLEngine.Native.GLEnum internalFormat, int width, int height)
 		{
-			Gl.RenderbufferStorage(target, internalFormat, width, height);
+			Gl.RenderbufferStorage((OpenTK.Graphics.OpenGL.RenderbufferTarget)target, (OpenTK.Graphics.OpenGL.RenderbufferStorage)internalFormat, width, height);
 		}
 
 		public void Scissor(int x, int y, int width, int height)
@@ -302,22 +302,22 @@ namespace OGLEngine.Windows
 		/// </summary>
 		public void TexImage2D(OGLEngine.Native.GLEnum target, int level, OGLEngine.Native.GLEnum internalformat, int width, int height, int border, OGLEngine.Native.GLEnum format, OGLEngine.Native.GLEnum type, IntPtr pixels)
 		{
-			Gl.TexImage2D(target, level, internalformat, width, height, border, format, type, pixels);
+			Gl.TexImage2D((OpenTK.Graphics.OpenGL.TextureTarget)target, level, (OpenTK.Graphics.OpenGL.PixelInternalFormat)internalformat, width, height, border, (OpenTK.Graphics.OpenGL.PixelFormat)format, (OpenTK.Graphics.OpenGL.PixelType)type, pixels);
 		}
 
 		public void TexImage2D<T>(OGLEngine.Native.GLEnum target, int level, OGLEngine.Native.GLEnum internalformat, int width, int height, int border, OGLEngine.Native.GLEnum format, OGLEngine.Native.GLEnum type, T[] pixels) where T:struct
 		{
-			Gl.TexImage2D<T>(target, level, internalformat, width, height, border, format, type, pixels);
+			Gl.TexImage2D<T>((OpenTK.Graphics.OpenGL.TextureTarget)target, level, (OpenTK.Graphics.OpenGL.PixelInternalFormat)internalformat, width, height, border, (OpenTK.Graphics.OpenGL.PixelFormat)format, (OpenTK.Graphics.OpenGL.PixelType)type, pixels);
 		}
 		
 		public void TexParameter(OGLEngine.Native.GLEnum target, OGLEngine.Native.GLEnum pname, int param)
 		{
-			Gl.TexParameter(target, pname, param);
+			Gl.TexParameter((OpenTK.Graphics.OpenGL.TextureTarget)target, (OpenTK.Graphics.OpenGL.TextureParameterName)pname, param);
 		}
 		
 		public void TexParameter(OGLEngine.Native.GLEnum target, OGLEngine.Native.GLEnum pname, float param)
 		{
-			Gl.TexParameter(target, pname, param);
+			Gl.TexParameter((OpenTK.Graphics.OpenGL.TextureTarget)target, (OpenTK.Graphics.OpenGL.TextureParameterName)pname, param);
 		}
 		
 		/// <summary>
@@ -325,7 +325,7 @@ namespace OGLEngine.Windows
 		/// </summary>
 		public void TexStorage2D(OGLEngine.Native.GLEnum target, int levels, OGLEngine.Native.GLEnum internalformat, int width, int height)
 		{
-			Gl.TexStorage2D(target, levels, internalformat, width, height);
+			Gl.TexStorage2D((OpenTK.Graphics.OpenGL.TextureTarget2d)target, levels, (OpenTK.Graphics.OpenGL.SizedInternalFormat)internalformat, width, height);
 		}
 
 		public void Uniform1(int location, int v0)
@@ -405,7 +405,7 @@ namespace OGLEngine.Windows
 		/// </summary>
 		public void VertexAttribPointer(int index, int size, OGLEngine.Native.GLEnum type, bool normalized, int stride, int offset)
 		{
-			Gl.VertexAttribPointer(index, size, type, normalized, stride, offset);
+			Gl.VertexAttribPointer(index, size, (OpenTK.Graphics.OpenGL.VertexAttribPointerType)type, normalized, stride, offset);
 		}
 		
 		public void Viewport(int x, int y, int width, int height)

@@ -68,7 +68,7 @@ namespace OGLEngine.Windows
 				
 				return texture.SetData(
 					bm.Width, bm.Height, pixels,
-					alpha ? TexturePixelFormat.Rgba : TexturePixelFormat.Rgb,
+					alpha ? TexturePixelFormat.RGBA : TexturePixelFormat.RGB,
 					invertXFormats.Contains(fileExtension),
 					invertYFormats.Contains(fileExtension),
 					true

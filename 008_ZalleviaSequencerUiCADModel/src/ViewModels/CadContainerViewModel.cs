@@ -225,9 +225,9 @@ namespace Zallevia.Sequencer.UiCADModel.ViewModels
             }
 
 
-            // The lookup fills _resourceType through the ref parameter, and the lines below expect
+            // The lookup fills _resourceType through the out parameter, and the lines below expect
             // it to be set.
-            _selectedProject.ResourceTable.GetArgumentList("Position", ref _resourceType);
+            _selectedProject.ResourceTable.GetArgumentList("Position", out _resourceType);
 
             var argries = _resourceType.ArgumentList;
             Console.WriteLine("arguments " + argries.Count());
@@ -243,7 +243,7 @@ namespace Zallevia.Sequencer.UiCADModel.ViewModels
 
             // The HardwareLimit properties are computed from _hwLimits, so their change has to be
             // announced by hand.
-            _selectedProject.CoordinateTable.GetArguments(CoordinateTypes.Parameters.ToString(), ref _hwLimits);
+            _selectedProject.CoordinateTable.GetArguments(CoordinateTypes.HardwareLimits.ToString(), out _hwLimits);
             OnPropertyChanged(nameof(HardwareLimitX));
             OnPropertyChanged(nameof(HardwareLimitY));
             OnPropertyChanged(nameof(HardwareLimitZ));
@@ -251,7 +251,7 @@ namespace Zallevia.Sequencer.UiCADModel.ViewModels
 
         private void ResourceTypeOnResourceTypeChange(object sender, Entities.Events.ResourceTypeChangeEventArgs resourceTypeChangeEventArgs)
         {
-            if (resourceTypeChangeEventArgs.ChangeType == Entities.Events.ListChangeType.Removed)
+            if (resourceTypeChangeEventArgs.ChangeType == Entities.Events.ListChangeType.Deleted)
             {
                 // The change types are checked one after another, so one event runs at most one
                 // branch.
@@ -263,7 +263,7 @@ namespace Zallevia.Sequencer.UiCADModel.ViewModels
                 var pvm = new PositionViewModel(p);
                 Positions.Add(pvm);
             }
-            if (resourceTypeChangeEventArgs.ChangeType == Entities.Events.ListChangeType.Changed)
+            if (resourceTypeChangeEventArgs.ChangeType == Entities.Events.ListChangeType.Update)
             {
                 UpdatePositionFromArgumentType((Position)resourceTypeChangeEventArgs.ArgumentType);
             }

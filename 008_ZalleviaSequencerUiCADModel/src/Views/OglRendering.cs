@@ -308,7 +308,7 @@ namespace Zallevia.Sequencer.UiCADModel.Views
 			var maxDimension = Math.Max(AxisXSize, AxisYSize);
 
 			// First load the model for the workspace BB (which is fixed)
-			_modelContainer.LoadModel("Resources/150209_plattform.obj", _engine, () =>
+			_modelContainer.LoadModel(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "150209_plattform.obj"), _engine, () =>
 			{
 				// Sizes are divided by the larger of X and Y, so that axis becomes 1. With
 				// 270/270/70 cm the zero corner is (-0.5, 0.5, 0) and the size is (1, 1, 0.259).
@@ -788,6 +788,7 @@ namespace Zallevia.Sequencer.UiCADModel.Views
 
 		private void Render(object sender, PaintEventArgs args)
 		{
+			RenderingBegin?.Invoke(this, EventArgs.Empty);
             GL.ClearColor(0, 0, 0, 1);
             GL.Clear(ClearBufferMask.ColorBufferBit);
 			_engine.Render();

@@ -9,8 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 
 using OGLEngine;
-using Zallevia.Sequencer.Interfaces.Backend.RuleEngine;
-using Zallevia.Prism.UnityExtensions;
 using Zallevia.Sequencer.Entities;
 using Zallevia.Sequencer.UiCADModel.Views.Util3d;
 

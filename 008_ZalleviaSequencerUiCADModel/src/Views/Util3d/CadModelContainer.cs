@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 
 using OGLEngine;
 using OGLEngine.Entities;
@@ -67,7 +69,6 @@ namespace Zallevia.Sequencer.UiCADModel.Views.Util3d
         mn =>
         {
           _cadMainModelNode = mn;
-          _cadMainEntity = mn.ToEntity(engine);
 
           //rotate mesh
           MeshData[] meshes = mn.ToMeshArray();
@@ -77,6 +78,7 @@ namespace Zallevia.Sequencer.UiCADModel.Views.Util3d
             // 1.5); the axis parts below are only scaled.
             meshData.TransformPositions(new Matrix4D().RotateX(-90.0f).Scale(0.001f));
           }
+          _cadMainEntity = mn.ToEntity(engine);
 
           foreach (var meshData in meshes)
           {
@@ -102,59 +104,59 @@ namespace Zallevia.Sequencer.UiCADModel.Views.Util3d
       _modelLoadCount = 4;
       _callBackSave = callBack;
 
-      Util.LoadModelAsync(@"Resources/achse_x1.obj", engine.TaskProcessor, new System.Action<ModelNode>(
+      Util.LoadModelAsync(Path.Combine(AppContext.BaseDirectory, "Resources", "achse_x1.obj"), engine.TaskProcessor, new System.Action<ModelNode>(
         mn =>
         {
           _cadAxisX1Node = mn;
-          _cadAxisX1Entity = mn.ToEntity(engine);
 
           MeshData[] meshes = mn.ToMeshArray();
           foreach (var meshData in meshes)
           {
             meshData.TransformPositions(new Matrix4D().Scale(0.001f));
           }
+          _cadAxisX1Entity = mn.ToEntity(engine);
           InternalMultiModelLoadCallBack();
         }));
 
-      Util.LoadModelAsync(@"Resources/achse_x2.obj", engine.TaskProcessor, new System.Action<ModelNode>(
+      Util.LoadModelAsync(Path.Combine(AppContext.BaseDirectory, "Resources", "achse_x2.obj"), engine.TaskProcessor, new System.Action<ModelNode>(
         mn =>
         {
           _cadAxisX2Node = mn;
-          _cadAxisX2Entity = mn.ToEntity(engine);
 
           MeshData[] meshes = mn.ToMeshArray();
           foreach (var meshData in meshes)
           {
             meshData.TransformPositions(new Matrix4D().Scale(0.001f));
           }
+          _cadAxisX2Entity = mn.ToEntity(engine);
           InternalMultiModelLoadCallBack(); 
         }));
 
-      Util.LoadModelAsync(@"Resources/achse_y.obj", engine.TaskProcessor, new System.Action<ModelNode>(
+      Util.LoadModelAsync(Path.Combine(AppContext.BaseDirectory, "Resources", "achse_y.obj"), engine.TaskProcessor, new System.Action<ModelNode>(
         mn =>
         {
           _cadAxisYNode = mn;
-          _cadAxisYEntity = mn.ToEntity(engine);
 
           MeshData[] meshes = mn.ToMeshArray();
           foreach (var meshData in meshes)
           {
             meshData.TransformPositions(new Matrix4D().Scale(0.001f));
           }
+          _cadAxisYEntity = mn.ToEntity(engine);
           InternalMultiModelLoadCallBack();
         }));
 
-      Util.LoadModelAsync(@"Resources/achse_z.obj", engine.TaskProcessor, new System.Action<ModelNode>(
+      Util.LoadModelAsync(Path.Combine(AppContext.BaseDirectory, "Resources", "achse_z.obj"), engine.TaskProcessor, new System.Action<ModelNode>(
         mn =>
         {
           _cadAxisZNode = mn;
-          _cadAxisZEntity = mn.ToEntity(engine);
 
           MeshData[] meshes = mn.ToMeshArray();
           foreach (var meshData in meshes)
           {
             meshData.TransformPositions(new Matrix4D().Scale(0.001f));
           }
+          _cadAxisZEntity = mn.ToEntity(engine);
           InternalMultiModelLoadCallBack(); 
         }));
     }

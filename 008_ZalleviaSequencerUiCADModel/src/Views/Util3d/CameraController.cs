@@ -4,7 +4,6 @@ using OGLEngine;
 using OGLEngine.Entities;
 using OGLEngine.Mesh;
 using OpenTK;
-using Zallevia.Sequencer.Interface.Interfaces;
 using OpenTK.Graphics.OpenGL;
 
 namespace Zallevia.Sequencer.UiCADModel.Views.Util3d
@@ -134,11 +133,11 @@ namespace Zallevia.Sequencer.UiCADModel.Views.Util3d
             CameraSpherePositionZ = 0;
             CameraSpherePitch = DefaultCameraYRotation;
 
-            _cameraViewSphere = new TransparentModel(engine, "_cameraViewSphere");
+            _cameraViewSphere = new TransparentModel(engine, "_cameraViewSphere", false);
             _cameraViewSphere.SetData(new CubicSphere(4));
             _cameraViewSphere.FrontColor.Assign(new OGLEngine.Math.Vector3D(0, 1, 0));
 
-            _cameraInnerViewSphere = new TransparentModel(engine, "_cameraInnerViewSphere");
+            _cameraInnerViewSphere = new TransparentModel(engine, "_cameraInnerViewSphere", false);
             _cameraInnerViewSphere.SetData(new CubicSphere(4));
             _cameraInnerViewSphere.FrontColor.Assign(new OGLEngine.Math.Vector3D(0, 1, 0));
             // This rotation lasts only until ApplyCameraSphereTransforms resets both spheres to

@@ -12,7 +12,7 @@ namespace Zallevia.Sequencer.UiCADModel.Views.Util3d
     {
         private MachineWorkSpace _machineWorkSpace;
 
-        public PositionModelContainer(Zallevia.Sequencer.Interface.Interfaces.IPosition position, SolidModel model, MachineWorkSpace machineWorkSpace)
+        public PositionModelContainer(IPosition position, SolidModel model, MachineWorkSpace machineWorkSpace)
         {
             this.Position = position;
             this.Model3d = model;
@@ -37,7 +37,7 @@ namespace Zallevia.Sequencer.UiCADModel.Views.Util3d
 
         public SolidModel Model3d { get; set; }
 
-        public Zallevia.Sequencer.Interface.Interfaces.IPosition Position { get; set; }
+        public IPosition Position { get; set; }
 
         #endregion
     }
