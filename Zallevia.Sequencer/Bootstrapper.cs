@@ -27,6 +27,7 @@ using Zallevia.Sequencer.UiPallete.ModuleDefinitions;
 using Zallevia.Sequencer.UiPositionTable.ModuleDefinitions;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
 using Zallevia.Sequencer.UiTeach.ModuleDefinitions;
+using Zallevia.Sequencer.UiCADModel.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
 {
@@ -68,6 +69,7 @@ namespace Zallevia.Sequencer
             typeof(UiTeachModule),
             typeof(UiOffsetTableModule),
             typeof(UiPalleteModule),
+            typeof(UiCADModelModule),
             typeof(UiLayoutSequenceContentRegion),
             typeof(UiSelectionModule),
             typeof(UiStatusBarModuleDefinition),
