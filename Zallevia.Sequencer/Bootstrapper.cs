@@ -26,6 +26,7 @@ using Zallevia.Sequencer.UiOffsetTable.ModuleDefinitions;
 using Zallevia.Sequencer.UiPallete.ModuleDefinitions;
 using Zallevia.Sequencer.UiPositionTable.ModuleDefinitions;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
+using Zallevia.Sequencer.UiTest.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
 {
@@ -55,6 +56,7 @@ namespace Zallevia.Sequencer
         public static readonly Type[] ViewModules =
         {
             typeof(UiSequencesModule),
+            typeof(UiTestModule),
             typeof(UiResourcesOutputsModule),
             typeof(UiResourcesIntegersModule),
             typeof(UiResourcesFlagsModule),

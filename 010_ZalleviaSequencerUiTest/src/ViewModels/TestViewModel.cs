@@ -52,9 +52,9 @@ namespace Zallevia.Sequencer.UiTest.ViewModels
             }
             set
             {
-                // Halting sets the Stepwise control bit and continuing clears it. The PLC is
+                // Halting sets the Stop control bit and continuing clears it. The PLC is
                 // written before the local value changes.
-                _plcCommunicationService.SetSequencerControlWordState(SequencerControlWord.Stepwise, value);
+                _plcCommunicationService.SetSequencerControlWordState(SequencerControlWord.Stop, value);
                 SetProperty(ref _isHalted, value);
                 // IsNotHalted is computed from _isHalted, so its change must be raised by hand.
                 OnPropertyChanged("IsNotHalted");
@@ -72,8 +72,8 @@ namespace Zallevia.Sequencer.UiTest.ViewModels
             set
             {
                 SetProperty(ref _controlRunActive, value);
-                // The GoToProgramStart bit always follows this property.
-                _plcCommunicationService.SetSequencerControlWordState(SequencerControlWord.GoToProgramStart, _controlRunActive);
+                // The Start bit always follows this property.
+                _plcCommunicationService.SetSequencerControlWordState(SequencerControlWord.Start, _controlRunActive);
             }
         }
 
@@ -101,7 +101,7 @@ namespace Zallevia.Sequencer.UiTest.ViewModels
             set
             {
                 SetProperty(ref _controlNextStepActive, value);
-                _plcCommunicationService.SetSequencerControlWordState(SequencerControlWord.NextStep, _controlNextStepActive);
+                _plcCommunicationService.SetSequencerControlWordState(SequencerControlWord.ActivateNextStep, _controlNextStepActive);
             }
         }
 
@@ -149,13 +149,13 @@ namespace Zallevia.Sequencer.UiTest.ViewModels
             get { return _runMode; }
             set
             {
-                // SetProperty returns false for an unchanged value, so the CyclicStepwise bit is
+                // SetProperty returns false for an unchanged value, so the StepMode bit is
                 // written only on a real change. The notifications below fire either way. The
                 // value must not be null, because Value is read here and in the visibility
                 // properties.
                 if (SetProperty(ref _runMode, value))
                 {
-                    _plcCommunicationService.SetSequencerControlWordState(SequencerControlWord.CyclicStepwise, _runMode.Value == RunMode.Stepwise);
+                    _plcCommunicationService.SetSequencerControlWordState(SequencerControlWord.StepMode, _runMode.Value == RunMode.Stepwise);
                 }
                 OnPropertyChanged("IsRunVisible");
                 OnPropertyChanged("IsRunNextStepVisible");
@@ -197,7 +197,7 @@ namespace Zallevia.Sequencer.UiTest.ViewModels
             RunModes = new ObservableCollection<ComboboxItemViewModel<RunMode>>();
             SetupRunModes();
             // This is Continuous, because SetupRunModes adds it first. Going through the setter
-            // also writes the CyclicStepwise bit as false to the PLC at startup. It needs the
+            // also writes the StepMode bit as false to the PLC at startup. It needs the
             // service assigned and the list filled beforehand.
             SelectedRunMode = RunModes.FirstOrDefault();
 
@@ -251,30 +251,30 @@ namespace Zallevia.Sequencer.UiTest.ViewModels
         {
             switch (changeType)
             {
-                case PlcState.DataChangeType.SequencerCurrentProgramNumber:
+                case PlcState.DataChangeType.PropertySequencerCurrentProgramNumber:
                     CurrentProgramNum = _plcCommunicationService.PlcState.SequencerCurrentProgramNumber;
                     break;
-                case PlcState.DataChangeType.SequencerCurrentStepNumber:
+                case PlcState.DataChangeType.PropertySequencerCurrentStepNumber:
                     CurrentStepNum = _plcCommunicationService.PlcState.SequencerCurrentStepNumber;
                     break;
-                case PlcState.DataChangeType.IsRunningProgram:
+                case PlcState.DataChangeType.PropertyIsRunningProgram:
                     IsRunningSequence = _plcCommunicationService.PlcState.IsRunningProgram;
                     break;
-                case PlcState.DataChangeType.SequencerBusy:
+                case PlcState.DataChangeType.PropertySequencerBusy:
                     StatusBusy = _plcCommunicationService.PlcState.SequencerBusy;
                     // The other tabs are locked exactly while the sequencer reports busy.
                     _eventAggregator.GetEvent<EnableTabsAsideTestChangedEvent>().Publish(!StatusBusy);
                     break;
-                case PlcState.DataChangeType.SequencerReady:
+                case PlcState.DataChangeType.PropertySequencerReady:
                     StatusReady = _plcCommunicationService.PlcState.SequencerReady;
                     break;
-                case PlcState.DataChangeType.SequencerError:
+                case PlcState.DataChangeType.PropertySequencerError:
                     StatusError = _plcCommunicationService.PlcState.SequencerError;
                     break;
-                case PlcState.DataChangeType.SequencerDone:
+                case PlcState.DataChangeType.PropertySequencerDone:
                     StatusDone = _plcCommunicationService.PlcState.SequencerDone;
                     break;
-                case PlcState.DataChangeType.SequencerWriteAccess:
+                case PlcState.DataChangeType.PropertySequencerWriteAccess:
                     ControlWriteAccess = _plcCommunicationService.PlcState.SequencerWriteAccess;
                     break;
             }
