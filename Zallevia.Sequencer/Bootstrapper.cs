@@ -28,6 +28,7 @@ using Zallevia.Sequencer.UiPositionTable.ModuleDefinitions;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
 using Zallevia.Sequencer.UiTeach.ModuleDefinitions;
 using Zallevia.Sequencer.UiCADModel.ModuleDefinitions;
+using Zallevia.Sequencer.UiTest.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
 {
@@ -57,6 +58,7 @@ namespace Zallevia.Sequencer
         public static readonly Type[] ViewModules =
         {
             typeof(UiSequencesModule),
+            typeof(UiTestModule),
             typeof(UiResourcesOutputsModule),
             typeof(UiResourcesIntegersModule),
             typeof(UiResourcesFlagsModule),
