@@ -8,6 +8,8 @@ using Zallevia.Sequencer.ServiceApplicationShutdownTask.ModuleDefinition;
 using Zallevia.Sequencer.ServiceFilemanagement.ModuleDefinitions;
 using Zallevia.Sequencer.ServicePlcCommunication.ModuleDefinitions;
 using Zallevia.Sequencer.ServiceProjects.ModuleDefinitions;
+using Zallevia.Sequencer.UiDialogDownload.ModuleDefinitions;
+using Zallevia.Sequencer.UiDialogUpload.ModuleDefinitions;
 using Zallevia.Sequencer.UiLayoutSequenceContent.ModuleDefinitions;
 using Zallevia.Sequencer.UiMainLayout.ModuleDefinitons;
 using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
@@ -28,7 +30,9 @@ namespace Zallevia.Sequencer
             typeof(ProjectsModule),
             typeof(FilemanagementModule),
             typeof(PlcCommunicationModule),
-            typeof(ApplicationShutdownTaskServiceModule)
+            typeof(ApplicationShutdownTaskServiceModule),
+            typeof(UiDialogUploadModule),
+            typeof(UiDialogDownloadModule)
         };
 
         /// <summary>

@@ -233,29 +233,30 @@ namespace Zallevia.Windows.Ftp
 			return FileManagementErrors.Success;
 		}
 
-		public static FileManagementErrors UploadProjectFTP_Server(string host, string username, string password, string remoteFile, Project project)
+		public static FileManagementErrors UploadProjectFTP_Server(string host, string username, string password, string remoteFile, Project project, string uploadName = null)
         {
             //Write Project File First
 
-            if (WriteFileFTP_Server(host, username, password, project.SaveLocation, remoteFile + Path.GetFileName(project.SaveLocation)) != FileManagementErrors.Success)
+            if (WriteFileFTP_Server(host, username, password, project.SaveLocation, remoteFile + (uploadName == null ? Path.GetFileName(project.SaveLocation) : uploadName + ".fcz")) != FileManagementErrors.Success)
             {
                 return FileManagementErrors.DownloadFailed;
             }
 
-            ZipArchive archive = null;
             try
             {
-                archive = new ZipArchive(new FileStream(project.SaveLocation, FileMode.Open), ZipArchiveMode.Update);
-                foreach (ZipArchiveEntry file in archive.Entries)
+                using (var archive = ZipFile.OpenRead(project.SaveLocation))
                 {
-                    //open the file we are saving/extracting.
-                    var reader = new StreamReader(archive.GetEntry(file.FullName).Open());
-                    //Shove entire open file into a string.
-                    string data = reader.ReadToEnd();
-
-                    if (WriteDataFTP_Server(host, username, password, data, remoteFile + file.FullName) != FileManagementErrors.Success)
+                    foreach (ZipArchiveEntry file in archive.Entries)
                     {
-                        return FileManagementErrors.DownloadFailed;
+                        //open the file we are saving/extracting.
+                        var reader = new StreamReader(archive.GetEntry(file.FullName).Open());
+                        //Shove entire open file into a string.
+                        string data = reader.ReadToEnd();
+
+                        if (WriteDataFTP_Server(host, username, password, data, remoteFile + file.FullName) != FileManagementErrors.Success)
+                        {
+                            return FileManagementErrors.DownloadFailed;
+                        }
                     }
                 }
             }

@@ -1,5 +1,6 @@
 using Zallevia.Prism.Base;
 using Zallevia.Sequencer.UiDialogDownload.ServiceDefinitions;
+using Zallevia.Sequencer.UiDialogDownload.ViewModels;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 
@@ -13,6 +14,8 @@ namespace Zallevia.Sequencer.UiDialogDownload.ModuleDefinitions
 
         protected override void InitializeModule()
         {
+            // One store for the whole program, so the settings persist between dialog openings.
+            UnityContainer.RegisterInstance(new DownloadSettingsStore());
             // Unity's default registration is transient, so each resolve creates a new
             // DownloadDialogService.
             UnityContainer.RegisterType<IDownloadDialogService, DownloadDialogService>();

@@ -99,11 +99,11 @@ namespace Zallevia.Sequencer.UiDialogDownload.ViewModels
 
             if (RenameChoice)
             {
-                _ftpFileHandler.SaveFile(System.IO.Path.Combine(_downloadSettingsStore.DestinationPath, NewName + ".fsz"), _currentItem, false);
+                _ftpFileHandler.SaveFile(System.IO.Path.Combine(_downloadSettingsStore.DestinationPath, NewName + ".fcz"), _currentItem, false);
             }
             else
             {
-                _ftpFileHandler.SaveFile(_downloadSettingsStore.DestinationPath, _currentItem, true);
+                _ftpFileHandler.SaveFile(System.IO.Path.Combine(_downloadSettingsStore.DestinationPath, _currentItem.Name + ".fcz"), _currentItem, true);
             }
 
         }
@@ -129,7 +129,7 @@ namespace Zallevia.Sequencer.UiDialogDownload.ViewModels
 
             while (idx < programItems.Count)
             {
-                if (_ftpFileHandler.SaveFile(System.IO.Path.Combine(_downloadSettingsStore.DestinationPath, programItems[idx].Name + ".fsz"), programItems[idx], false) != FileManagementErrors.NoError)
+                if (_ftpFileHandler.SaveFile(System.IO.Path.Combine(_downloadSettingsStore.DestinationPath, programItems[idx].Name + ".fcz"), programItems[idx], false) != FileManagementErrors.NoError)
                 {
                     return programItems[idx];
                 }

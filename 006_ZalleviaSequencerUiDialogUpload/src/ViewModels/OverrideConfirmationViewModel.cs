@@ -74,7 +74,7 @@ namespace Zallevia.Sequencer.UiDialogUpload.ViewModels
         {
             // Precondition: HasNext was true, otherwise this is null and the header line throws.
             _currentDefinition = FindNext(_currentDefinition, _uploadSettingsStore.SelectedProjects);
-            HeaderText = $"Do you really want to override the existing project \"{_currentDefinition.ProjectDefinition.Name}\" on the plc?";
+            HeaderText = $"Do you really want to override the existing project \"{_currentDefinition.UploadName}\" on the plc?";
         }
 
         /// <summary>

@@ -170,7 +170,7 @@ namespace Zallevia.Sequencer.UiDialogUpload.ViewModels
             {
                 // Only projects with a save location are offered; with none left the dialog closes
                 // after the message.
-                if (projectDefinition.SaveLocation != "")
+                if (!string.IsNullOrEmpty(projectDefinition.SaveLocation))
                 {
                     names.Add(projectDefinition);
                 }

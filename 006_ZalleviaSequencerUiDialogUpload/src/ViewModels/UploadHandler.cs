@@ -219,7 +219,7 @@ namespace Zallevia.Sequencer.UiDialogUpload.ViewModels
                 {
                     // Without a directory part in SaveLocation nothing is sent, but the item still
                     // counts toward progress.
-                    var filemanagementError = _ftpFileHandler.UploadFileToPlc(_plcCommunicationService.CurrentConnectionConfiguration.ConnectionAddress, importItem.ProjectDefinition);
+                    var filemanagementError = _ftpFileHandler.UploadFileToPlc(_plcCommunicationService.CurrentConnectionConfiguration.ConnectionAddress, importItem.ProjectDefinition, importItem.UploadName);
                     if (filemanagementError != FileManagementErrors.NoFileManagementErrors)
                     {
                         _dialogService.ShowMessageDialogAsync("Error: Project could not be uploaded", "Error",

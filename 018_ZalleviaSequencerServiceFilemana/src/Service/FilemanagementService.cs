@@ -42,7 +42,8 @@ namespace Zallevia.Sequencer.ServiceFilemanagement.Service
         }
         /// <summary>
         /// projects is assigned before the FTP call, so it is never null. On failure it is empty
-        /// and Error is returned. On success it holds exactly one project.
+        /// and Error is returned. On success it holds the project of the .fcz in the PLC's app
+        /// path, or nothing when there is none.
         /// </summary>
         public FileManagementErrors GetPlcProjectList(string ip, out List<Project> projects)
         {
@@ -52,18 +53,29 @@ namespace Zallevia.Sequencer.ServiceFilemanagement.Service
                 return FileManagementErrors.Error;
 
 
-            // Only the name comes from the server. AppPath becomes the project name, and Test
-            // fills every table from fixed values in code.
-            projects.Add(Test(AppPath));
+            // An empty app/ holds no project.
+            if (AppPath == "")
+                return FileManagementErrors.Ok;
+
+            // The project file is fetched into a new temp folder and opened from there.
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, AppPath + ".fcz");
+            Project project;
+            if (DownloadFileToPc(ip, path) != FileManagementErrors.Ok || OpenFile(path, out project) != FileManagementErrors.Ok)
+                return FileManagementErrors.Error;
+
+            projects.Add(project);
             return FileManagementErrors.Ok;
         }
 
         /// <summary>
         /// On success the project is marked saved. On failure the method returns the converter's
-        /// own error code, not a plain Error.
+        /// own error code, not a plain Error; an existing file without overwriteFlag gives Error.
         /// </summary>
         public FileManagementErrors SaveFile(string path, Project project, bool overwriteFlag = true)
         {
+            if (!overwriteFlag && File.Exists(path)) return FileManagementErrors.Error;
             FileManagementErrors error = MetaFileConverter.SaveProject(path, project);
             // A failed write deletes whatever it left at path. A save refused for an invalid field
             // returns before any file is touched, so the saved file stays.
@@ -90,14 +102,14 @@ namespace Zallevia.Sequencer.ServiceFilemanagement.Service
          
             return FileManagementErrors.Ok;
         }
-        public FileManagementErrors UploadFileToPlc(string ip, Project project)
+        public FileManagementErrors UploadFileToPlc(string ip, Project project, string uploadName = null)
         {
             // The delete step runs first, and the upload is attempted only if it returns Ok. If
             // the upload then fails, the delete step has already run and is not undone.
             if (FTP_Manager.DeleteProjectFTP_Server("ftp://" + ip, "root", "<ftp-password>", "/ffx/codesys/prj/sequencer/app/") != FileManagementErrors.Ok)
                 return FileManagementErrors.Error;
 
-            if (FTP_Manager.UploadProjectFTP_Server("ftp://" + ip, "root", "<ftp-password>", "/ffx/codesys/prj/sequencer/app/", project) != FileManagementErrors.Ok)
+            if (FTP_Manager.UploadProjectFTP_Server("ftp://" + ip, "root", "<ftp-password>", "/ffx/codesys/prj/sequencer/app/", project, uploadName) != FileManagementErrors.Ok)
                 return FileManagementErrors.Error;
 
             return FileManagementErrors.Ok;
