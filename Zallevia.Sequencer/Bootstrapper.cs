@@ -9,6 +9,8 @@ using Zallevia.Sequencer.ServiceFilemanagement.ModuleDefinitions;
 using Zallevia.Sequencer.ServicePlcCommunication.ModuleDefinitions;
 using Zallevia.Sequencer.ServiceProjects.ModuleDefinitions;
 using Zallevia.Sequencer.ServiceScanNetwork.ModuleDefinitions;
+using Zallevia.Sequencer.UiDialogDownload.ModuleDefinitions;
+using Zallevia.Sequencer.UiDialogUpload.ModuleDefinitions;
 using Zallevia.Sequencer.UiLayoutSequenceContent.ModuleDefinitions;
 using Zallevia.Sequencer.UiMainLayout.ModuleDefinitons;
 using Zallevia.Sequencer.UiSelection.ModuleDefinitions;
@@ -48,7 +50,9 @@ namespace Zallevia.Sequencer
             typeof(PlcCommunicationModule),
             typeof(NetworkScanModule),
             typeof(ApplicationShutdownTaskServiceModule),
-            typeof(UiResourceInfoDialogModule)
+            typeof(UiResourceInfoDialogModule),
+            typeof(UiDialogUploadModule),
+            typeof(UiDialogDownloadModule)
         };
 
         /// <summary>
