@@ -31,6 +31,7 @@ using Zallevia.Sequencer.UiStatusBar.ModuleDefinitions;
 using Zallevia.Sequencer.UiTeach.ModuleDefinitions;
 using Zallevia.Sequencer.UiCADModel.ModuleDefinitions;
 using Zallevia.Sequencer.UiTest.ModuleDefinitions;
+using Zallevia.Sequencer.UiToolBar.ModuleDefinitions;
 
 namespace Zallevia.Sequencer
 {
@@ -78,6 +79,7 @@ namespace Zallevia.Sequencer
             typeof(UiCADModelModule),
             typeof(UiLayoutSequenceContentRegion),
             typeof(UiSelectionModule),
+            typeof(UiToolBarModule),
             typeof(UiStatusBarModuleDefinition),
             typeof(UiMainLayoutModule)
         };
