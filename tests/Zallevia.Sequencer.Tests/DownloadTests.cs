@@ -58,14 +58,7 @@ namespace Zallevia.Sequencer.Tests
         private Project PlcProject()
         {
             var plc = _services.Resolve<IPlcCommunicationService>();
-            var connected = new ManualResetEventSlim();
-            plc.ConnectionStateChanged += (sender, state) =>
-            {
-                if (state == ConnectionState.Connected)
-                    connected.Set();
-            };
-            plc.Connect(new ConnectionConfiguration { ConnectionAddress = PlcStandInFixture.Address, ConnectionPort = 4444 });
-            Assert.True(connected.Wait(2000));
+            PlcStandInFixture.Connect(plc);
             try
             {
                 return Assert.Single(_services.Resolve<DownloadHandler>().GetPlcContent());

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Threading;
+using Zallevia.Sequencer.PlcCommunication.Communication;
+using Zallevia.Sequencer.ServicePlcCommunication.Interface;
 using Xunit;
 using Zallevia.Stubs;
 
@@ -40,6 +43,15 @@ namespace Zallevia.Sequencer.Tests
         /// ffx/codesys/prj/sequencer/res: the 13 resource CSVs that ship with the program.
         /// </summary>
         public string ResFolder => Path.Combine(Root, "ffx", "codesys", "prj", "sequencer", "res");
+
+        /// <summary>
+        /// Connects the service to the stand-in (TCP 4444) and waits until the connection stands.
+        /// </summary>
+        public static void Connect(IPlcCommunicationService plc)
+        {
+            plc.Connect(new ConnectionConfiguration { ConnectionAddress = Address, ConnectionPort = 4444 });
+            Assert.True(SpinWait.SpinUntil(() => plc.ConnectionState == ConnectionState.Connected, 2000));
+        }
 
         public void Dispose()
         {

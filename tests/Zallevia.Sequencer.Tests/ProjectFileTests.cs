@@ -115,7 +115,7 @@ namespace Zallevia.Sequencer.Tests
         public void ReopenKeepsWhatWasWritten()
         {
             var files = Start.Services().Resolve<IFilemanagementService>();
-            files.CreateNewFileLocal(Start.ResourceDefinitionFile(), "Round", out Project project);
+            Project project = Start.NewProject(files, "Round");
             ResourceTable resources = project.ResourceTable;
             resources.GetArgumentList("Timer", out ResourceType timers);
             resources.GetArgumentList("Cnc", out ResourceType cncs);
@@ -169,7 +169,7 @@ namespace Zallevia.Sequencer.Tests
         public void RejectedSaveKeepsFile()
         {
             var files = Start.Services().Resolve<IFilemanagementService>();
-            files.CreateNewFileLocal(Start.ResourceDefinitionFile(), "Keep", out Project project);
+            Project project = Start.NewProject(files, "Keep");
             project.ResourceTable.GetArgumentList("Position", out ResourceType positions);
             positions.AddArgument(1, "P1");
             string path = Path.Combine(Start.TempFolder(), "Keep.fcz");

@@ -21,7 +21,7 @@ namespace Zallevia.Sequencer.Tests
         private static T ListOfNewProject<T>(out Project project, out IEventAggregator events)
         {
             IUnityContainer container = Start.Services();
-            container.Resolve<IFilemanagementService>().CreateNewFileLocal(Start.ResourceDefinitionFile(), "Resources", out project);
+            project = Start.NewProject(container.Resolve<IFilemanagementService>(), "Resources");
             project.ProjectSaved();
             events = container.Resolve<IEventAggregator>();
             var list = container.Resolve<T>();

@@ -17,16 +17,10 @@ namespace Zallevia.Sequencer.Tests
     /// </summary>
     public class SelectionTests
     {
-        private static Project NewProject(IFilemanagementService files, string name)
-        {
-            Assert.Equal(FileManagementErrors.Ok, files.CreateNewFileLocal(Start.ResourceDefinitionFile(), name, out Project project));
-            return project;
-        }
-
         [Fact]
         public void AddAndDeleteSequence()
         {
-            Project project = NewProject(Start.Services().Resolve<IFilemanagementService>(), "Add");
+            Project project = Start.NewProject(Start.Services().Resolve<IFilemanagementService>(), "Add");
             var changes = new List<ProjectChangeEventArgs>();
             project.ProjectChange += (sender, e) => changes.Add(e);
 
@@ -49,7 +43,7 @@ namespace Zallevia.Sequencer.Tests
             IUnityContainer container = Start.Services();
             var files = container.Resolve<IFilemanagementService>();
             var projects = container.Resolve<IProjectService>();
-            Project project = NewProject(files, "Gone");
+            Project project = Start.NewProject(files, "Gone");
             projects.AddProject(project);
             string path = Path.Combine(Start.TempFolder(), "Gone.fcz");
             Assert.Equal(FileManagementErrors.Ok, files.SaveFile(path, project));
@@ -68,7 +62,7 @@ namespace Zallevia.Sequencer.Tests
         public void SequenceRenameIsKept()
         {
             var files = Start.Services().Resolve<IFilemanagementService>();
-            Project project = NewProject(files, "Rename");
+            Project project = Start.NewProject(files, "Rename");
             project.AddSequence();
             string path = Path.Combine(Start.TempFolder(), "Rename.fcz");
             Assert.Equal(FileManagementErrors.Ok, files.SaveFile(path, project));

@@ -65,10 +65,7 @@ namespace Zallevia.Sequencer.Tests
             second.SelectedComparator = second.Comparators.Single(c => c.Model.Name == "Unequal");
             string[] shown = editor.SequenceLines.Select(Show).ToArray();
 
-            var files = container.Resolve<IFilemanagementService>();
-            string path = Path.Combine(Start.TempFolder(), "Edit.fcz");
-            Assert.Equal(FileManagementErrors.Ok, files.SaveFile(path, project));
-            Assert.Equal(FileManagementErrors.Ok, files.OpenFile(path, out Project reopened));
+            Project reopened = Start.SaveAndOpen(container.Resolve<IFilemanagementService>(), project);
             container.Resolve<IEventAggregator>().GetEvent<SelectedSequenceChangedEvent>().Publish(reopened.Sequences.First());
 
             Assert.Equal(shown, editor.SequenceLines.Select(Show));
@@ -80,7 +77,7 @@ namespace Zallevia.Sequencer.Tests
         [Fact]
         public void AddAfterMiddleDeleteAndDeleteUnlabelledKeepOtherLines()
         {
-            Start.Services().Resolve<IFilemanagementService>().CreateNewFileLocal(Start.ResourceDefinitionFile(), "Lines", out Project project);
+            Project project = Start.NewProject(Start.Services().Resolve<IFilemanagementService>(), "Lines");
             Sequence sequence = project.Sequences.First();
             sequence.AddSequence("Step 2");
             sequence.AddSequence("Step 3");

@@ -7,6 +7,7 @@ using Zallevia.Sequencer.ServiceApplicationShutdownTask.Interface;
 using Zallevia.Sequencer.ServiceFilemanagement.Interface;
 using Zallevia.Sequencer.ServicePlcCommunication.Interface;
 using Zallevia.Sequencer.ServiceProjects.Interface;
+using Zallevia.Sequencer.ServiceScanNetwork.Interface;
 using Xunit;
 
 namespace Zallevia.Sequencer.Tests
@@ -21,8 +22,9 @@ namespace Zallevia.Sequencer.Tests
             Assert.NotNull(container.Resolve<IFilemanagementService>());
             Assert.NotNull(container.Resolve<IPlcCommunicationService>());
             Assert.NotNull(container.Resolve<IApplicationShutdownTasksService>());
+            Assert.NotNull(container.Resolve<INetworkScanService>());
 
-            container.Resolve<IFilemanagementService>().CreateNewFileLocal(Start.ResourceDefinitionFile(), "Shared", out Project project);
+            Project project = Start.NewProject(container.Resolve<IFilemanagementService>(), "Shared");
             container.Resolve<IProjectService>().AddProject(project);
             Assert.Same(project, container.Resolve<IProjectService>().ProjectList.Projects.Single());
         }

@@ -21,20 +21,6 @@ namespace Zallevia.Sequencer.Tests
     /// </summary>
     public class TablesTests
     {
-        private static Project NewProject(IFilemanagementService files, string name)
-        {
-            Assert.Equal(FileManagementErrors.Ok, files.CreateNewFileLocal(Start.ResourceDefinitionFile(), name, out Project project));
-            return project;
-        }
-
-        private static Project SaveAndOpen(IFilemanagementService files, Project project)
-        {
-            string path = Path.Combine(Start.TempFolder(), project.Name + ".fcz");
-            Assert.Equal(FileManagementErrors.Ok, files.SaveFile(path, project));
-            Assert.Equal(FileManagementErrors.Ok, files.OpenFile(path, out Project reopened));
-            return reopened;
-        }
-
         private static Pallete Pallet(Project project)
         {
             project.ResourceTable.GetArgumentList("Pallete", out ResourceType pallets);
@@ -47,8 +33,8 @@ namespace Zallevia.Sequencer.Tests
             IUnityContainer container = Start.Services();
             var files = container.Resolve<IFilemanagementService>();
             var vm = container.Resolve<OffsetTableViewModel>();
-            Project project = NewProject(files, "Offset");
-            SaveAndOpen(files, project);
+            Project project = Start.NewProject(files, "Offset");
+            Start.SaveAndOpen(files, project);
             var changed = new List<string>();
             vm.CoordinateTableViewModel.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
 
@@ -59,7 +45,7 @@ namespace Zallevia.Sequencer.Tests
             project.CoordinateTable.GetArguments("Offset", out CoordinateType offset);
             Assert.Equal(12.5, offset.X);
             Assert.False(project.Saved);
-            SaveAndOpen(files, project).CoordinateTable.GetArguments("Offset", out CoordinateType read);
+            Start.SaveAndOpen(files, project).CoordinateTable.GetArguments("Offset", out CoordinateType read);
             Assert.Equal(12.5, read.X);
         }
 
@@ -70,8 +56,8 @@ namespace Zallevia.Sequencer.Tests
             var files = container.Resolve<IFilemanagementService>();
             var selected = container.Resolve<IEventAggregator>().GetEvent<SelectedProjectChangedEvent>();
             var vm = container.Resolve<PalleteViewModel>();
-            Project a = NewProject(files, "A");
-            Project b = NewProject(files, "B");
+            Project a = Start.NewProject(files, "A");
+            Project b = Start.NewProject(files, "B");
             var changed = new List<string>();
             vm.PalleteTableViewModel.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
             Assert.Null(vm.PalleteTableViewModel.Model);
@@ -94,7 +80,7 @@ namespace Zallevia.Sequencer.Tests
             vm.Row = "";
             Assert.True(((INotifyDataErrorInfo)vm).HasErrors);
 
-            selected.Publish(SaveAndOpen(files, a));
+            selected.Publish(Start.SaveAndOpen(files, a));
             Assert.Equal(("2", "3"), (vm.Row, vm.Column));
         }
     }

@@ -28,8 +28,7 @@ namespace Zallevia.Sequencer.Tests
 
         private void Connect()
         {
-            _plc.Connect(new ConnectionConfiguration { ConnectionAddress = PlcStandInFixture.Address, ConnectionPort = 4444 });
-            Assert.True(Until(() => _plc.ConnectionState == ConnectionState.Connected));
+            PlcStandInFixture.Connect(_plc);
         }
 
         private void ConnectEnableAndHome()

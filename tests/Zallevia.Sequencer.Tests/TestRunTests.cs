@@ -30,10 +30,9 @@ namespace Zallevia.Sequencer.Tests
             var plc = services.Resolve<IPlcCommunicationService>();
             var vm = services.Resolve<TestViewModel>();
             var layout = services.Resolve<LayoutSequenceContentViewModel>();
-            plc.Connect(new ConnectionConfiguration { ConnectionAddress = PlcStandInFixture.Address, ConnectionPort = 4444 });
+            PlcStandInFixture.Connect(plc);
             try
             {
-                Assert.True(SpinWait.SpinUntil(() => plc.ConnectionState == ConnectionState.Connected, Timeout));
                 plc.SetSequencerControlWordState(SequencerControlWord.WriteAccess, true);
                 test(vm, layout, plc);
             }

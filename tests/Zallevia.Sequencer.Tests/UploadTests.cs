@@ -27,7 +27,7 @@ namespace Zallevia.Sequencer.Tests
         /// </summary>
         internal static Project SavedProject(IFilemanagementService files, string name)
         {
-            files.CreateNewFileLocal(Start.ResourceDefinitionFile(), name, out Project project);
+            Project project = Start.NewProject(files, name);
             Assert.Equal(FileManagementErrors.Ok, files.SaveFile(Path.Combine(Start.TempFolder(), name + ".fcz"), project));
             return project;
         }
