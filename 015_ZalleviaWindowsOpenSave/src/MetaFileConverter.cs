@@ -366,8 +366,6 @@ namespace Zallevia.Windows.OpenSave
             // method.
             string[] dataCnc = new string[128];
 
-            int indCnc = 1;
-
             ZipArchive arch;
             StreamReader reader;
 
@@ -377,7 +375,6 @@ namespace Zallevia.Windows.OpenSave
             // SaveLocation, so every slot stays null.
             if (project.SaveLocation != null)
             {
-                indCnc = 1;
                 // The previous archive is only read, but Update mode still needs write access to
                 // it.
                 arch = ZipFile.Open(project.SaveLocation, ZipArchiveMode.Update);
@@ -398,7 +395,6 @@ namespace Zallevia.Windows.OpenSave
                         // reaches the caller.
                         reader = new StreamReader(arch.GetEntry("Cnc_" + int.Parse(lineParts[1]) + ".cnc").Open());
                         dataCnc[int.Parse(lineParts[1]) - 1] = reader.ReadToEnd();
-                        indCnc++;
                     }
                 }
                 reader.Close();
