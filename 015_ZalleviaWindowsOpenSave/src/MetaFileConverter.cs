@@ -1038,9 +1038,9 @@ namespace Zallevia.Windows.OpenSave
         /// ComposeProgramCsvFile writes: 0–1 label, 2–6 first condition (argument type, argument
         /// index, command group, command, value), 7–8 first logic operator, 9–13 second condition,
         /// 14–15 second logic operator, 16–20 third condition, 21–22 operation command, 23–24
-        /// operation argument, 25–28 empty, 29–30 after-operation command, 31–32 its argument, 33
-        /// its value, 34 label name, and on the first row 35 the sequence name. Codes that match no
-        /// branch leave that part unset.
+        /// operation argument, 25–28 row, row number, column and column number, 29–30
+        /// after-operation command, 31–32 its argument, 33 its value, 34 label name, and on the
+        /// first row 35 the sequence name. Codes that match no branch leave that part unset.
         /// </summary>
         private static FileManagementErrors ParseProgramCsvFile(string projectPath, Project project)
         {
@@ -1153,11 +1153,16 @@ namespace Zallevia.Windows.OpenSave
                         parts[34] = parts[34].Replace("// ", "");
                         parts[34] = parts[34].Replace("\r", "");
 
-                        // The first row's label is not added. Only a label already present with
-                        // the same index is renamed and tagged, so without one the first line
-                        // stays untagged.
+                        // The first line came with the sequence and its own label. A label of
+                        // another index gives way to the saved one, which is added; the label of
+                        // that index is then renamed and tagged.
                         if(lineN == 0)
                         {
+                            if (line.Tag != null && line.Tag.Index != Int32.Parse(parts[1]))
+                            {
+                                sequence.Labels.DeleteArgument(line.Tag.Index);
+                            }
+                            sequence.Labels.AddArgument(Int32.Parse(parts[1]), parts[34]);
                             foreach (IArgumentType argument in sequence.Labels.ArgumentList)
                             {
                                 if (Int32.Parse(parts[1]) == argument.Index)
@@ -1226,6 +1231,12 @@ namespace Zallevia.Windows.OpenSave
                             }
                         }
                     }
+
+                    // ROW, ROW NO, COLUMN, COLUMN NO
+                    Int16.TryParse(parts[25], out line._row);
+                    Int16.TryParse(parts[26], out line._rowNo);
+                    Int16.TryParse(parts[27], out line._column);
+                    Int16.TryParse(parts[28], out line._columnNo);
 
                     //
                     //CONDITION 1
@@ -2690,16 +2701,16 @@ namespace Zallevia.Windows.OpenSave
                         data = data + Separator + Separator;
                     }
 
-                    // Four empty fields, 25 to 28, keep the after-operation at column 29;
-                    // operations have no value column.
-                    data = data + Separator + Separator + Separator + Separator;
                 }
                 else
                 {
-                    // Eight empty fields when there is no operation: command, argument and the
-                    // four spare columns.
-                    data = data + Separator + Separator + Separator + Separator + Separator + Separator + Separator + Separator;
+                    // Four empty fields when there is no operation: command and argument.
+                    data = data + Separator + Separator + Separator + Separator;
                 }
+
+                // ROW, ROW NO, COLUMN, COLUMN NO in fields 25 to 28; operations have no value
+                // column.
+                data = data + line._row + Separator + line._rowNo + Separator + line._column + Separator + line._columnNo + Separator;
 
                 //
                 // AFTER OPERATION

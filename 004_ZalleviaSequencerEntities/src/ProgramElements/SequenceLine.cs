@@ -179,6 +179,15 @@ namespace Zallevia.Sequencer.Entities.ProgramElements
             Index = index;
             Table = commandResourceTable;
         }
+        /// <summary>
+        /// Row, RowNo, Column and ColumnNo are plain fields: whoever writes one calls this, so the
+        /// change marks the sequence unsaved like the other edits.
+        /// </summary>
+        public void RaiseLineChange()
+        {
+            LineChange?.Invoke(this, null);
+        }
+
         private void OnArgumentChange(object sender, ArgumentChangeEventArgs argumentChangeEventArgs)
         {
             LineChange?.Invoke(this, null);

@@ -461,7 +461,8 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
         }
 
         /// <summary>
-        /// Clears only this row's slot. The other rows keep their own slots and indexes.
+        /// Clears only this row's slot and its connection. The other rows keep their own slots and
+        /// indexes.
         /// </summary>
         public void DestroyModel()
         {
@@ -472,10 +473,12 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             else if (_index == 1 && _model.SecondCondition != null)
             {
                 _model.SecondCondition = null;
+                _model.Logic1 = null;
             }
             else if (_index == 2 && _model.ThirdCondition != null)
             {
                 _model.ThirdCondition = null;
+                _model.Logic2 = null;
             }
         }
         private void InitModel()
@@ -542,7 +545,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
         /// Whatever is in the target slot is overwritten. When rows shift, the slots must therefore
         /// be moved in order. For example, after row 0 is destroyed, row 1 moves 1 to 0 first and
         /// then row 2 moves 2 to 1. The reverse order would overwrite the second condition before
-        /// it moves.
+        /// it moves. The row's connection moves with it; row 0 has none.
         /// </summary>
         private void MoveModel(int oldIndex, int newIndex)
         {
@@ -576,6 +579,18 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                 _model.ThirdCondition = oldCondition;
             }
 
+            if (oldIndex == 1)
+            {
+                _model.Logic1 = null;
+            }
+            else if (oldIndex == 2)
+            {
+                _model.Logic2 = null;
+            }
+            if (SelectedLogicConnection != null)
+            {
+                UpdateConditionModelConnection();
+            }
         }
 
         /// <summary>

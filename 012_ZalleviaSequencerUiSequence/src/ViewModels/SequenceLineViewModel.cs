@@ -64,6 +64,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                         return;
                     }
                     _model._row = newValue;
+                    _model.RaiseLineChange();
                     OnPropertyChanged(() => Row);
                 }
                 else
@@ -94,6 +95,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                         return;
                     }
                     _model._rowNo = newValue;
+                    _model.RaiseLineChange();
                     OnPropertyChanged(() => RowNo);
                 }
                 else
@@ -120,6 +122,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                         return;
                     }
                     _model._column = newValue;
+                    _model.RaiseLineChange();
                     OnPropertyChanged(() => Column);
                 }
                 else
@@ -146,6 +149,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                         return;
                     }
                     _model._columnNo = newValue;
+                    _model.RaiseLineChange();
                     OnPropertyChanged(() => ColumnNo);
                 }
                 else
@@ -642,6 +646,10 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
 
             _parentSequence = parentSequence;
             _model = model;
+            _rowString = _model._row.ToString();
+            _rowNoString = _model._rowNo.ToString();
+            _columnString = _model._column.ToString();
+            _columnNoString = _model._columnNo.ToString();
             DisplayIndex = index;
             AddConditionCommand = new DelegateCommand(AddConditionCommandExecute, AddConditionCommandCanExecute);
             DeleteConditionCommand = new DelegateCommand(DeleteConditionCommandExecute, DeleteConditionCommandCanExecute);
@@ -672,7 +680,8 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             if (model.Operation != null)
             {
                 // The saved operation is matched to the list by command name, then its resource by
-                // argument name. No match leaves nothing selected.
+                // the argument itself, so labels of one name stay apart. No match leaves nothing
+                // selected.
                 foreach (var priot in OperationTypes)
                 {
                     if (priot.Model?.Name == model.Operation.CommandType.Name)
@@ -680,7 +689,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                         SelectedOperationType = priot;
                         foreach (var resource in OperationResourceTypes)
                         {
-                            if (resource.Model.Name == model.Operation.ArgumentType?.Name)
+                            if (resource.Model == model.Operation.ArgumentType)
                             {
                                 SelectedOperationResourceType = resource;
                                 break;
@@ -962,7 +971,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                     foreach (var resource in resourceType.ArgumentList)
                     {
                         // Program resources leave out the parent sequence's own index and index
-                        // 1. Label resources below leave out this line's own index.
+                        // 1. Label resources below leave out this line's own label.
                         if (resource.ArgumentTypes == ArgumentTypes.Program)
                         {
                             if (resource.Index == _parentSequence.Index || resource.Index == 1)
@@ -972,7 +981,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                         }
                         if (resource.ArgumentTypes == ArgumentTypes.Label)
                         {
-                            if (resource.Index == Model.Index)
+                            if (resource == Model.Tag)
                             {
                                 continue;
                             }

@@ -175,7 +175,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
 
         /// <summary>
         /// Returns false for null and for any object of another type, so only the typed overload
-        /// compares names.
+        /// compares models.
         /// </summary>
         public override bool Equals(object otherObject)
         {
@@ -188,9 +188,8 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
         }
 
         /// <summary>
-        /// Two items are equal when both wrap no model, or when both models have the same Name. The
-        /// model instances themselves are not compared, so two distinct resources with one name
-        /// count as equal.
+        /// Two items are equal when both wrap no model, or when both wrap the same resource, so two
+        /// distinct resources with one name stay apart.
         /// </summary>
         public bool Equals(ResourceComboBoxItem otherItem)
         {
@@ -203,8 +202,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                 return false;
             }
 
-            // Because equality follows Name, renaming a resource changes which items it matches.
-            return Model.Name == otherItem.Model.Name;
+            return ReferenceEquals(Model, otherItem.Model);
         }
     }
 
