@@ -1004,13 +1004,15 @@ namespace Zallevia.Windows.OpenSave
                                 pal.ZClearance = double.Parse(allParts[10], CultureInfo.InvariantCulture);
                                 pal.R = double.Parse(allParts[11], CultureInfo.InvariantCulture);
                             }
+                            // Decimal keeps 15 significant digits of a double, so the step
+                            // reads back as typed, e.g. 0.3 - 0.1 gives 0.2.
                             if (row == 2 && column == 1)
                             {
-                                pal.DeltaX = x - pal.X;
+                                pal.DeltaX = (double)((decimal)x - (decimal)pal.X);
                             }
                             if (row == 1 && column == 2)
                             {
-                                pal.DeltaY = y - pal.Y;
+                                pal.DeltaY = (double)((decimal)y - (decimal)pal.Y);
                             }
                             pal.Row = Math.Max(pal.Row, row);
                             pal.Column = Math.Max(pal.Column, column);
@@ -2262,9 +2264,10 @@ namespace Zallevia.Windows.OpenSave
 
             archive.Dispose();
 
-            // Marked as saved only after every sequence has been read.
+            // The project and its sequences are marked as saved only after every sequence has
+            // been read.
             project.SaveLocation = projectPath;
-            project.Saved = true;
+            project.ProjectSaved();
 
             return FileManagementErrors.Ok;
         }

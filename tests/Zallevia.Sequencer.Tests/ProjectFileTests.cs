@@ -109,6 +109,7 @@ namespace Zallevia.Sequencer.Tests
             Assert.Equal("SubSeq_001", reopened.Sequences.Single().VisibleName);
             Assert.Equal("Step 1", reopened.Sequences.Single().SequenceLines.Single().Tag.Name);
             Assert.True(reopened.Saved);
+            Assert.True(reopened.Sequences.Single().Saved);
         }
 
         [Fact]

@@ -12,12 +12,14 @@ using Zallevia.Sequencer.ServiceFilemanagement.Interface;
 using Zallevia.Sequencer.Shared.Events;
 using Zallevia.Sequencer.UiOffsetTable.ViewModels;
 using Zallevia.Sequencer.UiPallete.ViewModels;
+using Zallevia.Sequencer.UiPositionTable.ViewModels;
 using Xunit;
 
 namespace Zallevia.Sequencer.Tests
 {
     /// <summary>
-    /// The offset and pallet tabs (the position table's view model needs WPF: followed by reading).
+    /// The position, offset and pallet tabs (the position table's view model needs WPF: its rows are
+    /// made as it makes them).
     /// </summary>
     public class TablesTests
     {
@@ -50,6 +52,32 @@ namespace Zallevia.Sequencer.Tests
         }
 
         [Fact]
+        public void PositionAndOffsetValuesAreExactAfterSaveAndReopen()
+        {
+            IUnityContainer container = Start.Services();
+            var files = container.Resolve<IFilemanagementService>();
+            var offsets = container.Resolve<OffsetTableViewModel>();
+            Project project = Start.NewProject(files, "Exact");
+            project.ResourceTable.GetArgumentList("Position", out ResourceType positions);
+            positions.AddArgument(1, "Pick");
+            var row = new PositionTableListElementViewModel((Position)positions.Argument(1));
+            row.PositionX = "12.3";
+            row.PositionY = "-45.6";
+            row.PositionZ = "7.7";
+            container.Resolve<IEventAggregator>().GetEvent<SelectedProjectChangedEvent>().Publish(project);
+            offsets.CoordinateTableViewModel.OffsetZ = "0.3";
+            offsets.CoordinateTableViewModel.OffsetZ = "0.3x";
+            Assert.Equal("0.3", offsets.CoordinateTableViewModel.OffsetZ);
+
+            Project reopened = Start.SaveAndOpen(files, project);
+            reopened.ResourceTable.GetArgumentList("Position", out ResourceType read);
+            var pick = (Position)read.Argument(1);
+            Assert.Equal((12.3, -45.6, 7.7), (pick.X, pick.Y, pick.Z));
+            reopened.CoordinateTable.GetArguments("Offset", out CoordinateType offset);
+            Assert.Equal(0.3, offset.Z);
+        }
+
+        [Fact]
         public void PalletShowsAndEditsThePalletOfTheSelectedProject()
         {
             IUnityContainer container = Start.Services();
@@ -68,6 +96,8 @@ namespace Zallevia.Sequencer.Tests
             Assert.Contains("Model", changed);
             vm.Row = "2";
             vm.Column = "3";
+            vm.AxisX = "0.1";
+            vm.DeltaX = "0.2";
             Assert.Equal(((short)2, (short)3), (Pallet(a).Row, Pallet(a).Column));
 
             selected.Publish(b);
@@ -81,7 +111,7 @@ namespace Zallevia.Sequencer.Tests
             Assert.True(((INotifyDataErrorInfo)vm).HasErrors);
 
             selected.Publish(Start.SaveAndOpen(files, a));
-            Assert.Equal(("2", "3"), (vm.Row, vm.Column));
+            Assert.Equal(("2", "3", "0.2"), (vm.Row, vm.Column, vm.DeltaX));
         }
     }
 }

@@ -67,13 +67,14 @@ namespace Zallevia.Sequencer.UiResources.ViewModels
         public ResourceTypeComboBoxItem SelectedResourceType
         {
             get { return _selectedResourceType; }
-            // Every change refreshes the info dialog, the info command state and all seven
-            // visibility flags, because each of them depends on this selection.
+            // Every change refreshes the info dialog, the info and add command states and all
+            // seven visibility flags, because each of them depends on this selection.
             set
             {
                 SetProperty(ref _selectedResourceType, value);
                 UpdateInfoBox(_selectedResourceType);
                 ShowInfoCommand.RaiseCanExecuteChanged();
+                AddResourceCommand.RaiseCanExecuteChanged();
                 OnPropertyChanged(nameof(UiResourcesInputsVisible));
                 OnPropertyChanged(nameof(UiResourcesOutputsVisible));
                 OnPropertyChanged(nameof(UiResourcesFlagsVisible));

@@ -41,7 +41,7 @@ namespace Zallevia.Sequencer.UiOffsetTable.ViewModels
                 // The text is stored before parsing, so input such as "2." stays displayed while
                 // the model holds 2.
                 _offsetXString = value;
-                float newValue;
+                double newValue;
                 if (ValidateDoubleValue(value, out newValue))
                 {
                     if (_model.X.Equals(newValue)) return;
@@ -69,7 +69,7 @@ namespace Zallevia.Sequencer.UiOffsetTable.ViewModels
             set
             {
                 _offsetYString = value;
-                float newValue;
+                double newValue;
                 if (ValidateDoubleValue(value, out newValue))
                 {
                     if (_model.Y.Equals(newValue)) return;
@@ -93,7 +93,7 @@ namespace Zallevia.Sequencer.UiOffsetTable.ViewModels
             set
             {
                 _offsetZString = value;
-                float newValue;
+                double newValue;
                 if (ValidateDoubleValue(value, out newValue))
                 {
                     if (_model.Z.Equals(newValue)) return;
@@ -170,7 +170,7 @@ namespace Zallevia.Sequencer.UiOffsetTable.ViewModels
         /// no group separators ("1,5" fails). Empty text returns true with 0 and an "Empty Input."
         /// error, so the model becomes 0.
         /// </summary>
-        private bool ValidateDoubleValue(string newValueString, out float newValue, [CallerMemberName] string callerMemberName = "")
+        private bool ValidateDoubleValue(string newValueString, out double newValue, [CallerMemberName] string callerMemberName = "")
         {
             List<string> errorsForName;
             if (!_errors.TryGetValue(callerMemberName, out errorsForName))
@@ -207,11 +207,11 @@ namespace Zallevia.Sequencer.UiOffsetTable.ViewModels
             // A trailing dot, as in "3.", gets a "0" appended so it parses as 3.
             if (newValueString.EndsWith("."))
             {
-                tryParseResult = float.TryParse(newValueString + "0", NumberStyles.Float, CultureInfo.CreateSpecificCulture("en-EN"), out newValue);
+                tryParseResult = double.TryParse(newValueString + "0", NumberStyles.Float, CultureInfo.CreateSpecificCulture("en-EN"), out newValue);
             }
             else
             {
-                tryParseResult = float.TryParse(newValueString, NumberStyles.Float, CultureInfo.CreateSpecificCulture("en-EN"), out newValue);
+                tryParseResult = double.TryParse(newValueString, NumberStyles.Float, CultureInfo.CreateSpecificCulture("en-EN"), out newValue);
             }
      
 

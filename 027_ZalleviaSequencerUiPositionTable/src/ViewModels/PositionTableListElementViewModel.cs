@@ -12,7 +12,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
 {
     /// <summary>
     /// Wraps one Position. It keeps the raw text of each numeric field, so intermediate input such
-    /// as "1." or "-" stays in the box while the model holds the last valid float. Errors are kept
+    /// as "1." or "-" stays in the box while the model holds the last valid double. Errors are kept
     /// per property name for INotifyDataErrorInfo.
     /// </summary>
     public class PositionTableListElementViewModel : BindableBase, INotifyDataErrorInfo
@@ -68,7 +68,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
                 // failure it is replaced by the model value.
                 _positionXString = value;
 
-                if (ValidateDoubleValue(value, out float newPositionX))
+                if (ValidateDoubleValue(value, out double newPositionX))
                 {
                     if (_model.X.Equals(newPositionX)) return;
                     _model.X = newPositionX;
@@ -92,7 +92,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
             {
                 _positionYString = value;
 
-                if (ValidateDoubleValue(value, out float newPositionY))
+                if (ValidateDoubleValue(value, out double newPositionY))
                 {
                     if (_model.Y.Equals(newPositionY)) return;
                     _model.Y = newPositionY;
@@ -114,7 +114,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
             {
                 _positionZString = value;
 
-                if (ValidateDoubleValue(value, out float newPositionZ))
+                if (ValidateDoubleValue(value, out double newPositionZ))
                 {
                     if (_model.Z.Equals(newPositionZ)) return;
                     _model.Z = newPositionZ;
@@ -137,7 +137,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
 
                 // Velocity must not be negative. Negative or unparsable input reverts to the model
                 // value.
-                if (ValidateDoubleValue(value, out float newValue) && newValue >= 0)
+                if (ValidateDoubleValue(value, out double newValue) && newValue >= 0)
                 {
                     if (_model.Vel.Equals(newValue)) return;
                     _model.Vel = newValue;
@@ -158,7 +158,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
             {
                 _accelerationString = value;
 
-                if (ValidateDoubleValue(value, out float newValue) && newValue >= 0)
+                if (ValidateDoubleValue(value, out double newValue) && newValue >= 0)
                 {
                     if (_model.Acc.Equals(newValue)) return;
                     _model.Acc = newValue;
@@ -195,7 +195,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
                         if (!_decelerationString.Contains("-")) _decelerationString = "-" + _decelerationString;
                     }
 
-                    if (ValidateDoubleValue(_decelerationString, out float newValue) && newValue <= 0)
+                    if (ValidateDoubleValue(_decelerationString, out double newValue) && newValue <= 0)
                     {
                         if (_model.Dec.Equals(newValue)) return;
                         _model.Dec = newValue;
@@ -261,7 +261,7 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
         /// call. Empty input returns true with the value 0 and an "Empty Input." error, so the
         /// caller writes 0 to the model.
         /// </summary>
-        private bool ValidateDoubleValue(String newValueString, out float newValue, [CallerMemberName] String callerMemberName = "")
+        private bool ValidateDoubleValue(String newValueString, out double newValue, [CallerMemberName] String callerMemberName = "")
         {
             List<String> errorsForName;
             if (!_errors.TryGetValue(callerMemberName, out errorsForName))
@@ -293,8 +293,8 @@ namespace Zallevia.Sequencer.UiPositionTable.ViewModels
                 newValue = 0;
                 return false;
             }
-            else if (newValueString.EndsWith(".")) success = float.TryParse(newValueString += 0, System.Globalization.NumberStyles.Float, CultureInfo.CreateSpecificCulture("en-EN"), out newValue);
-            else success = float.TryParse(newValueString, System.Globalization.NumberStyles.Float, CultureInfo.CreateSpecificCulture("en-EN"), out newValue);
+            else if (newValueString.EndsWith(".")) success = double.TryParse(newValueString += 0, System.Globalization.NumberStyles.Float, CultureInfo.CreateSpecificCulture("en-EN"), out newValue);
+            else success = double.TryParse(newValueString, System.Globalization.NumberStyles.Float, CultureInfo.CreateSpecificCulture("en-EN"), out newValue);
 
              if (!success)
              {

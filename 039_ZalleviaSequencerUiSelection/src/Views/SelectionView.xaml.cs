@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
 
 namespace Zallevia.Sequencer.UiSelection.Views
 {
@@ -23,6 +25,24 @@ namespace Zallevia.Sequencer.UiSelection.Views
         private void TreeViewOnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             ((SelectionViewModel)DataContext).SelectedItem = e.NewValue as ITreeViewItem;
+        }
+
+        /// <summary>
+        /// A click on the node the tree still highlights raises no SelectedItemChanged, though the
+        /// view model may have selected another node since, so the clicked node is handed on here
+        /// too. Clicks on buttons are handled before they get here.
+        /// </summary>
+        private void TreeViewOnMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            var node = e.OriginalSource as DependencyObject;
+            while (node != null && !(node is TreeViewItem))
+            {
+                node = node is Visual ? VisualTreeHelper.GetParent(node) : null;
+            }
+            if (node != null)
+            {
+                ((SelectionViewModel)DataContext).SelectedItem = ((TreeViewItem)node).DataContext as ITreeViewItem;
+            }
         }
     }
 }
