@@ -807,9 +807,12 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
             // Handle end of a inching task (in that cycle)
             if (this.PlcState.IsInching && _plcTaskQueue.Count > 0 && _plcTaskQueue.Peek() is Tasks.InchAbortTask)
             {
-                // The same rule as for EndJogTask applies here, but keyed on PlcState.IsInching.
+                // The same rule as for EndJogTask applies here, but keyed on PlcState.IsInching,
+                // which stays set for a few telegrams after the inch has finished. Only an inch
+                // that is pending or in progress takes the end request, so a finished one leaves
+                // none behind for the next inch.
                 _plcTaskQueue.Dequeue();
-                _endInchRequested = true;
+                _endInchRequested = _inchInProgress || _inchTask != null;
             }
 
             #endregion

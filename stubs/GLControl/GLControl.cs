@@ -31,8 +31,10 @@ namespace OpenTK
 
         /// <summary>
         /// Makes this control's context current on the calling thread. The first call creates the
-        /// window handle (the control may not have a parent yet) and a GL 3.3 compatibility context
-        /// on it.
+        /// window handle (the control may not have a parent yet) and a GL context on it. Version 1.0
+        /// asks for a compatibility context, for which drivers give their highest compatibility
+        /// version; the engine uses the fixed-function matrices and luminance textures that a core
+        /// profile lacks.
         /// </summary>
         public void MakeCurrent()
         {
@@ -42,7 +44,7 @@ namespace OpenTK
                 // the window.
                 Toolkit.Init();
                 _windowInfo = Utilities.CreateWindowsWindowInfo(Handle);
-                _context = new GraphicsContext(GraphicsMode.Default, _windowInfo, 3, 3, GraphicsContextFlags.Default);
+                _context = new GraphicsContext(GraphicsMode.Default, _windowInfo, 1, 0, GraphicsContextFlags.Default);
                 _context.MakeCurrent(_windowInfo);
                 ((IGraphicsContextInternal)_context).LoadAll();
                 return;

@@ -2,6 +2,8 @@
 // protocol on TCP 4444, one instance per connection. Little-endian; positions, speeds and steps
 // are int32 times 1000.
 using System;
+using System.IO;
+using System.Linq;
 
 namespace Zallevia.Stubs
 {
@@ -14,7 +16,6 @@ namespace Zallevia.Stubs
         public const int TelegramLength = 85;
         private const int MoveReplies = 5;
         private const int RepliesPerSequencerStep = 10;
-        private const int LastSequencerStep = 3;
 
         // Control word bits of the telegram.
         private const int Enable = 1 << 0;
@@ -45,6 +46,7 @@ namespace Zallevia.Stubs
         // Process status bits of the reply.
         private const int Ready = 1 << 0;
         private const int ProcessBusy = 1 << 1;
+        private const int ProcessError = 1 << 2;
         private const int Done = 1 << 3;
 
         // Op modes.
@@ -73,10 +75,19 @@ namespace Zallevia.Stubs
         private int _lastControl;
         private int _lastSequencer;
 
+        private readonly string _appFolder;
         private int _process = Ready;
         private int _program;
         private int _step;
+        private int _lastStep;
         private int _sequencerReplies;
+
+        /// <param name="appFolder">The PLC's folder of the uploaded project, where the sequencer
+        /// finds its programs.</param>
+        public CyclicPlc(string appFolder)
+        {
+            _appFolder = appFolder;
+        }
 
         public byte[] Answer(byte[] telegram)
         {
@@ -169,8 +180,9 @@ namespace Zallevia.Stubs
         }
 
         /// <summary>
-        /// Runs steps 1 to <see cref="LastSequencerStep"/> of the started program, continuously or
-        /// one step per next-step request, and returns the halt status bit.
+        /// Runs the started program of the uploaded project, one step per line of its
+        /// PRG_NNNN.CSV, continuously or one step per next-step request, and returns the halt
+        /// status bit. A program that was not uploaded sets the error bit instead.
         /// </summary>
         private int RunSequencer(byte[] telegram, int sequencer, int sequencerRising)
         {
@@ -181,10 +193,12 @@ namespace Zallevia.Stubs
             }
             else if ((sequencerRising & SequencerStart) != 0)
             {
-                _process = ProcessBusy;
                 _program = Math.Max((int)BitConverter.ToUInt16(telegram, 56), 1);
                 _step = Math.Max((int)BitConverter.ToUInt16(telegram, 58), 1);
                 _sequencerReplies = 0;
+                string file = Path.Combine(_appFolder, "PRG_" + _program.ToString("D4") + ".CSV");
+                _process = File.Exists(file) ? ProcessBusy : Ready | ProcessError;
+                _lastStep = File.Exists(file) ? File.ReadAllLines(file).Count(line => line.Length > 0) : 0;
             }
 
             if (_process != ProcessBusy)
@@ -195,7 +209,7 @@ namespace Zallevia.Stubs
             bool nextStep = (sequencer & SequencerContinuous) != 0
                 ? ++_sequencerReplies % RepliesPerSequencerStep == 0
                 : (sequencerRising & SequencerNextStep) != 0;
-            if (nextStep && _step >= LastSequencerStep)
+            if (nextStep && _step >= _lastStep)
                 _process = Ready | Done;
             else if (nextStep)
                 _step++;

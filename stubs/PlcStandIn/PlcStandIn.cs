@@ -1,6 +1,7 @@
 // Stand-in for the PLC (outside hardware that cannot be had here). On one loopback address it
 // answers the network scan (UDP 4445), the telnet login with `startftp` (TCP 23), FTP with passive
-// mode (TCP 21) on a folder of the PLC's files, and the cyclic protocol (TCP 4444, CyclicPlc.cs).
+// mode (TCP 21, logins refused until `startftp`) on a folder of the PLC's files, and the cyclic
+// protocol (TCP 4444, CyclicPlc.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +29,7 @@ namespace Zallevia.Stubs
         private readonly HashSet<IDisposable> _open = new HashSet<IDisposable>();
         private IPAddress _address;
         private string _root;
+        private volatile bool _ftpStarted;
 
         /// <summary>
         /// Fills <paramref name="root"/> with the PLC's folders and the shipped resource files and
@@ -194,9 +196,9 @@ namespace Zallevia.Stubs
         /// <summary>
         /// Answers each telegram with one status reply, about 10 ms later.
         /// </summary>
-        private static void ServeCyclic(Socket client)
+        private void ServeCyclic(Socket client)
         {
-            var plc = new CyclicPlc();
+            var plc = new CyclicPlc(Path.Combine(_root, AppFolder));
             var telegram = new byte[CyclicPlc.TelegramLength];
             while (ReadExactly(client, telegram))
             {
@@ -205,7 +207,10 @@ namespace Zallevia.Stubs
             }
         }
 
-        private static void ServeTelnet(Socket client)
+        /// <summary>
+        /// After the login, <c>startftp</c> starts the FTP server.
+        /// </summary>
+        private void ServeTelnet(Socket client)
         {
             using (var stream = new NetworkStream(client))
             {
@@ -226,7 +231,10 @@ namespace Zallevia.Stubs
 
                 Write(stream, "\r\n# ");
                 for (string line = ReadLine(stream); line != null; line = ReadLine(stream))
+                {
+                    _ftpStarted |= line == "startftp";
                     Write(stream, line == "startftp" ? "ftp started\r\n# " : "unknown command\r\n# ");
+                }
             }
         }
 
@@ -237,7 +245,7 @@ namespace Zallevia.Stubs
         /// <summary>
         /// The commands the program's FTP client sends, with passive data connections. Paths are
         /// relative to the working folder, or to the root with a leading "/"; the login folder is
-        /// the root.
+        /// the root. Logins are refused until telnet's <c>startftp</c> has started the server.
         /// </summary>
         private void ServeFtp(Socket client)
         {
@@ -271,7 +279,7 @@ namespace Zallevia.Stubs
                                 reply = "331 Password required";
                                 break;
                             case "PASS":
-                                loggedIn = LoginValid(user, argument);
+                                loggedIn = _ftpStarted && LoginValid(user, argument);
                                 reply = loggedIn ? "230 Logged in" : "530 Login incorrect";
                                 break;
                             case "QUIT":

@@ -16,6 +16,7 @@ using Zallevia.Sequencer.UiStatusBar.ViewModels;
 using Zallevia.Sys.Persistance;
 using Zallevia.Windows.Ftp;
 using Xunit;
+using Zallevia.Stubs;
 
 namespace Zallevia.Sequencer.Tests
 {
@@ -60,10 +61,15 @@ namespace Zallevia.Sequencer.Tests
         }
 
         [Fact]
-        public void ConnectShowsPlcAndDisconnects()
+        public void ConnectShowsPlcStartsFtpAndDisconnects()
         {
+            // A PLC of its own, whose FTP server nobody has started yet.
+            const string address = "127.0.0.4";
+            using var fresh = new PlcStandIn();
+            fresh.Start(IPAddress.Parse(address), Start.TempFolder());
             IUnityContainer services = Start.Services();
             var plc = services.Resolve<IPlcCommunicationService>();
+            var files = services.Resolve<IFilemanagementService>();
             var statusBar = services.Resolve<StatusBarViewModel>();
             var connected = new ManualResetEventSlim();
             plc.ConnectionStateChanged += (sender, state) =>
@@ -71,14 +77,17 @@ namespace Zallevia.Sequencer.Tests
                 if (state == ConnectionState.Connected)
                     connected.Set();
             };
+            Assert.Equal(FileManagementErrors.Error, files.GetPlcProjectList(address, out _));
 
-            plc.Connect(Configuration(PlcStandInFixture.Address));
+            plc.Connect(Configuration(address));
 
             Assert.True(connected.Wait(2000));
-            Assert.Equal("Connected to 127.0.0.2", statusBar.PlcConnectionStateText);
+            Assert.Equal("Connected to " + address, statusBar.PlcConnectionStateText);
             // The loop asks for the point-to-point mode and reads it back from the PLC.
             Assert.True(SpinWait.SpinUntil(() => plc.PlcState.CurrentOpMode == OpMode.ModeAdjustPosition, 2000));
-            Assert.Equal(FileManagementErrors.Success, FTP_Manager.StartFTP_Server(PlcStandInFixture.Address));
+            // The toolbar starts the PLC's FTP server once connected.
+            Assert.Equal(FileManagementErrors.Success, FTP_Manager.StartFTP_Server(plc.CurrentConnectionConfiguration.ConnectionAddress));
+            Assert.Equal(FileManagementErrors.Ok, files.GetPlcProjectList(address, out _));
 
             plc.Disconnect();
             Assert.Equal("Disconnected", statusBar.PlcConnectionStateText);

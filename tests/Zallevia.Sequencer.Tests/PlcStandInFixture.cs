@@ -2,17 +2,20 @@ using System;
 using System.IO;
 using System.Net;
 using System.Threading;
+using Zallevia.Sequencer.Errors;
 using Zallevia.Sequencer.PlcCommunication.Communication;
 using Zallevia.Sequencer.ServicePlcCommunication.Interface;
 using Xunit;
 using Zallevia.Stubs;
+using Zallevia.Windows.Ftp;
 
 namespace Zallevia.Sequencer.Tests
 {
     /// <summary>
     /// One PLC stand-in (stubs/PlcStandIn) on 127.0.0.2 for every test class of the "PLC"
-    /// collection; its FTP root is a new temp folder. Test classes join with
-    /// <c>[Collection(PlcCollection.Name)]</c> and take the fixture in their constructor.
+    /// collection; its FTP root is a new temp folder, and its FTP server is started as the program
+    /// starts it once connected. Test classes join with <c>[Collection(PlcCollection.Name)]</c>
+    /// and take the fixture in their constructor.
     /// </summary>
     public sealed class PlcStandInFixture : IDisposable
     {
@@ -27,6 +30,7 @@ namespace Zallevia.Sequencer.Tests
         {
             Root = Start.TempFolder();
             _plc.Start(IPAddress.Parse(Address), Root);
+            Assert.Equal(FileManagementErrors.Success, FTP_Manager.StartFTP_Server(Address));
         }
 
         /// <summary>

@@ -60,6 +60,22 @@ namespace Zallevia.Sequencer.Tests
         }
 
         [Fact]
+        public void InchAfterAHeldInchRunsItsWholeStep()
+        {
+            ConnectEnableAndHome();
+            double y = _plc.PlcState.PositionY;
+            double z = _plc.PlcState.PositionZ;
+
+            // The key is held until the step has ended, then released, and the next key pressed.
+            _plc.Inch(PlcAxis.Y, 2, 10, 10, 10, true);
+            Assert.True(Until(() => _plc.PlcState.PositionY == y + 2 && !_plc.PlcState.IsBusy && !_plc.PlcState.IsMoving));
+            _plc.AbortInch();
+            _plc.Inch(PlcAxis.Z, 1, 10, 10, 10, true);
+
+            Assert.True(Until(() => _plc.PlcState.PositionZ == z + 1 && !_plc.PlcState.IsInching));
+        }
+
+        [Fact]
         public void TaughtPositionIsDrivenExactly()
         {
             ConnectEnableAndHome();

@@ -1,9 +1,15 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
+using Microsoft.Practices.Prism.PubSubEvents;
 using Unity;
+using Zallevia.Sequencer.Entities.ProgramElements;
+using Zallevia.Sequencer.Errors;
 using Zallevia.Sequencer.PlcCommunication.Communication;
+using Zallevia.Sequencer.ServiceFilemanagement.Interface;
 using Zallevia.Sequencer.ServicePlcCommunication.Interface;
+using Zallevia.Sequencer.Shared.Events;
 using Zallevia.Sequencer.UiLayoutSequenceContent.ViewModels;
 using Zallevia.Sequencer.UiTest.ViewModels;
 using Xunit;
@@ -11,8 +17,8 @@ using Xunit;
 namespace Zallevia.Sequencer.Tests
 {
     /// <summary>
-    /// The test tab runs the sequencer of the PLC stand-in: its toggles reach the sequencer
-    /// control word, the PLC's program, step and status come back into the view model.
+    /// The test tab runs the selected sequence of an uploaded project on the PLC stand-in through its
+    /// commands: the PLC's program, step and status come back into the view model.
     /// </summary>
     [Collection(PlcCollection.Name)]
     public class TestRunTests
@@ -20,16 +26,39 @@ namespace Zallevia.Sequencer.Tests
         private const int Timeout = 3000;
 
         /// <summary>
-        /// Connects a new container's PLC service to the stand-in (a new connection: the PLC's
-        /// state starts afresh), grants write access as the toolbar does, runs the test with the
-        /// test tab's and the tab layout's view models, and disconnects.
+        /// Lines of the sequence that is run: the second of its project, so program 2.
+        /// </summary>
+        private const int Steps = 4;
+
+        /// <summary>
+        /// Uploads a project whose second sequence has <see cref="Steps"/> lines, selects that
+        /// sequence as the selection pane does, connects a new container's PLC service to the
+        /// stand-in (a new connection: the PLC's state starts afresh), grants write access as the
+        /// toolbar does, runs the test with the test tab's and the tab layout's view models, and
+        /// disconnects.
         /// </summary>
         private static void OnPlc(Action<TestViewModel, LayoutSequenceContentViewModel, IPlcCommunicationService> test)
         {
             IUnityContainer services = Start.Services();
+            var files = services.Resolve<IFilemanagementService>();
             var plc = services.Resolve<IPlcCommunicationService>();
             var vm = services.Resolve<TestViewModel>();
             var layout = services.Resolve<LayoutSequenceContentViewModel>();
+            Project project = Start.NewProject(files, "Run");
+            project.AddSequence();
+            Sequence run = project.Sequences.Last();
+            for (int step = 2; step <= Steps; step++)
+            {
+                run.AddSequence("Step " + step);
+            }
+            Assert.Equal(FileManagementErrors.Ok, files.SaveFile(Path.Combine(Start.TempFolder(), "Run.fcz"), project));
+            Assert.Equal(FileManagementErrors.Ok, files.UploadFileToPlc(PlcStandInFixture.Address, project));
+
+            Assert.False(vm.RunCommand.CanExecute(null));
+            var events = services.Resolve<IEventAggregator>();
+            events.GetEvent<SelectedProjectChangedEvent>().Publish(project);
+            events.GetEvent<SelectedSequenceChangedEvent>().Publish(run);
+            Assert.True(vm.RunCommand.CanExecute(null));
             PlcStandInFixture.Connect(plc);
             try
             {
@@ -38,7 +67,6 @@ namespace Zallevia.Sequencer.Tests
             }
             finally
             {
-                // Disconnecting sets the toggles back to false.
                 plc.Disconnect();
             }
         }
@@ -51,14 +79,15 @@ namespace Zallevia.Sequencer.Tests
                 Assert.True(vm.ControlWriteAccess);
                 layout.IsTestTabSelected = true;
 
-                vm.ControlRunActive = true;
+                vm.RunCommand.Execute(null);
 
-                Assert.True(SpinWait.SpinUntil(() => vm.StatusBusy && !layout.EnableTabsAsideTest, Timeout));
+                Assert.True(SpinWait.SpinUntil(() => vm.StatusBusy && vm.IsRunningSequence && !layout.EnableTabsAsideTest, Timeout));
                 Assert.True(SpinWait.SpinUntil(() => vm.StatusDone, Timeout));
                 Assert.False(vm.StatusBusy);
-                Assert.Equal(3, vm.CurrentStepNum);
-                Assert.Equal(1, vm.CurrentProgramNum);
+                Assert.Equal(Steps, vm.CurrentStepNum);
+                Assert.Equal(2, vm.CurrentProgramNum);
                 Assert.True(layout.EnableTabsAsideTest);
+                Assert.False(vm.IsRunningSequence);
             });
         }
 
@@ -68,19 +97,21 @@ namespace Zallevia.Sequencer.Tests
             OnPlc((vm, layout, plc) =>
             {
                 vm.SelectedRunMode = vm.RunModes.Single(m => m.Value == RunMode.Stepwise);
-                vm.ControlRunActive = true;
+                vm.RunCommand.Execute(null);
 
-                Assert.True(SpinWait.SpinUntil(() => vm.StatusBusy, Timeout));
+                Assert.True(SpinWait.SpinUntil(() => vm.StatusBusy && vm.IsRunNextStepVisible && !vm.IsRunVisible, Timeout));
                 Assert.Equal(1, vm.CurrentStepNum);
                 Thread.Sleep(300);
                 Assert.Equal(1, vm.CurrentStepNum);
 
-                vm.ControlNextStepActive = true;
+                vm.RunStepCommand.Execute(null);
                 Assert.True(SpinWait.SpinUntil(() => vm.CurrentStepNum == 2, Timeout));
+                Assert.True(vm.IsRunNextStepVisible);
 
-                vm.ControlAbortActive = true;
+                vm.AbortCommand.Execute(null);
                 Assert.True(SpinWait.SpinUntil(() => vm.StatusReady && !vm.StatusBusy, Timeout));
                 Assert.False(vm.StatusDone);
+                Assert.True(vm.IsRunVisible);
             });
         }
 
@@ -89,7 +120,7 @@ namespace Zallevia.Sequencer.Tests
         {
             OnPlc((vm, layout, plc) =>
             {
-                vm.ControlRunActive = true;
+                vm.RunCommand.Execute(null);
                 Assert.True(SpinWait.SpinUntil(() => vm.StatusBusy, Timeout));
 
                 vm.HaltCommand.Execute(null);

@@ -19,12 +19,14 @@ namespace Zallevia.Sequencer.UiTest.ViewModels
     }
 
     /// <summary>
-    /// Mirrors the PLC sequencer state into bindable properties and writes the operator's choices
-    /// back as control word bits.
+    /// Mirrors the PLC sequencer state into bindable properties, runs, steps and aborts the
+    /// sequence selected in the selection pane, and writes the operator's other choices back as
+    /// control word bits.
     /// </summary>
     public class TestViewModel : BindableBase
     {
         private Project _selectedProject;
+        private Sequence _selectedSequence;
         private readonly IEventAggregator _eventAggregator;
         private readonly IPlcCommunicationService _plcCommunicationService;
         private Zallevia.Sequencer.Shared.Helper.ComboboxItemViewModel<RunMode> _runMode;
@@ -187,8 +189,10 @@ namespace Zallevia.Sequencer.UiTest.ViewModels
             _plcCommunicationService.PlcState.DataChangedEvent += PlcStateChangedEventHandler;
 
             _plcCommunicationService.ConnectionStateChanged += ConnectionStateServiceOnConnectionStateChanged;
+            _eventAggregator.GetEvent<SelectedProjectChangedEvent>().Subscribe(SelectedProjectChangedHandler);
+            _eventAggregator.GetEvent<SelectedSequenceChangedEvent>().Subscribe(SelectedSequenceChangedHandler);
 
-            RunCommand = new DelegateCommand(ExecuteRunCommand);
+            RunCommand = new DelegateCommand(ExecuteRunCommand, CanExecuteRunCommand);
             RunStepCommand = new DelegateCommand(ExecuteRunStepCommand);
             AbortCommand = new DelegateCommand(ExecuteAbortCommand);
             HaltCommand = new DelegateCommand(ExecuteHaltCommand);
@@ -208,17 +212,41 @@ namespace Zallevia.Sequencer.UiTest.ViewModels
 
         }
 
+        /// <summary>
+        /// Runs the selected sequence from its first line. Its program number is the one its
+        /// PRG_NNNN file is written under: its place in the project, counted from 1.
+        /// </summary>
         private void ExecuteRunCommand()
         {
+            int programNumber = _selectedProject.Sequences.ToList().IndexOf(_selectedSequence) + 1;
+            _plcCommunicationService.RunSequence(programNumber, 1, SelectedRunMode.Value == RunMode.Stepwise);
+        }
+
+        private bool CanExecuteRunCommand()
+        {
+            return _selectedProject != null && _selectedSequence != null;
         }
 
         private void ExecuteAbortCommand()
         {
+            _plcCommunicationService.AbortRunSequence();
         }
 
         private void ExecuteRunStepCommand()
         {
+            _plcCommunicationService.RunSequenceStep();
+        }
 
+        private void SelectedProjectChangedHandler(Project project)
+        {
+            _selectedProject = project;
+            ((DelegateCommand)RunCommand).RaiseCanExecuteChanged();
+        }
+
+        private void SelectedSequenceChangedHandler(Sequence sequence)
+        {
+            _selectedSequence = sequence;
+            ((DelegateCommand)RunCommand).RaiseCanExecuteChanged();
         }
 
         private void ExecuteHaltContinueCommand()
