@@ -34,10 +34,6 @@ namespace Microsoft.Practices.Prism.PubSubEvents
     {
     }
 
-    public class SubscriptionToken
-    {
-    }
-
     /// <summary>
     /// Calls every subscriber on the publisher's thread, in the order of subscription.
     /// </summary>
@@ -45,13 +41,12 @@ namespace Microsoft.Practices.Prism.PubSubEvents
     {
         private readonly List<Action<TPayload>> _subscribers = new List<Action<TPayload>>();
 
-        public SubscriptionToken Subscribe(Action<TPayload> action)
+        public void Subscribe(Action<TPayload> action)
         {
             lock (_subscribers)
             {
                 _subscribers.Add(action);
             }
-            return new SubscriptionToken();
         }
 
         public void Publish(TPayload payload)

@@ -5,8 +5,6 @@ namespace Microsoft.Practices.Prism.Interactivity.InteractionRequest
 {
     public interface INotification
     {
-        string Title { get; set; }
-
         object Content { get; set; }
     }
 

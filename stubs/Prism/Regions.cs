@@ -38,11 +38,6 @@ namespace Microsoft.Practices.Prism.Regions
             RegionHosts.Current = this;
         }
 
-        public static string GetRegionName(DependencyObject regionTarget)
-        {
-            return (string)regionTarget.GetValue(RegionNameProperty);
-        }
-
         public static void SetRegionName(DependencyObject regionTarget, string regionName)
         {
             regionTarget.SetValue(RegionNameProperty, regionName);

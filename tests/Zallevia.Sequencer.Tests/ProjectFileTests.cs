@@ -144,7 +144,7 @@ namespace Zallevia.Sequencer.Tests
             line.FirstCondition = Parameter(line, InstructionTypes.Compare, "Equal", flags.Argument(1), "x");
 
             string path = Path.Combine(folder, "Round.fcz");
-            files.SaveFile(path, project);
+            Assert.Equal(FileManagementErrors.Success, files.SaveFile(path, project));
             Assert.Equal(FileManagementErrors.Success, files.OpenFile(path, out Project reopened));
             string copy = Path.Combine(folder, "Copy.fcz");
             Assert.Equal(FileManagementErrors.Success, files.SaveFile(copy, reopened));

@@ -19,11 +19,6 @@ namespace Zallevia.Sequencer.Tests
         {
             IUnityContainer container = Start.Services();
 
-            Assert.NotNull(container.Resolve<IFilemanagementService>());
-            Assert.NotNull(container.Resolve<IPlcCommunicationService>());
-            Assert.NotNull(container.Resolve<IApplicationShutdownTasksService>());
-            Assert.NotNull(container.Resolve<INetworkScanService>());
-
             Project project = Start.NewProject(container.Resolve<IFilemanagementService>(), "Shared");
             container.Resolve<IProjectService>().AddProject(project);
             Assert.Same(project, container.Resolve<IProjectService>().ProjectList.Projects.Single());

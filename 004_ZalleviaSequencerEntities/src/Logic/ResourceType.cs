@@ -11,8 +11,9 @@ using Zallevia.Sequencer.Errors;
 namespace Zallevia.Sequencer.Entities.Logic
 {
     /// <summary>
-    /// Fixed-size table of arguments of one type, addressed by index. Each add, each delete and
-    /// each forwarded name or value change raises ResourceTypeChange.
+    /// Fixed-size table of arguments of one type, addressed by index. Each add, each delete, each
+    /// slot change through SetNewIndex and each forwarded name or value change raises
+    /// ResourceTypeChange.
     /// </summary>
     public class ResourceType
     {

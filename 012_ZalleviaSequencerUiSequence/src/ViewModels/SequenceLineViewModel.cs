@@ -305,6 +305,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             {
                 if (SetProperty(ref _selectedOperationResourceType, value))
                 {
+                    // Null arrives when a type change rebuilds the list, and the placeholder type has no operation.
                     if (_model.Operation != null) _model.Operation.ArgumentType = value?.Model;
                     ValidateOperationResourceSelection(_selectedOperationResourceType);
                 }
@@ -370,6 +371,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
             {
                 if (SetProperty(ref _selectedAfterOperationResourceType, value))
                 {
+                    // Null arrives when a type change rebuilds the list, and the placeholder type has no after-operation.
                     if (_model.AfterOperation != null) _model.AfterOperation.ArgumentType = value?.Model;
                     OnPropertyChanged(() => SelectedAfterOperationResourceHasValueIsNumber);
                     OnPropertyChanged(() => SelectedAfterOperationResourceHasValueIsBoolean);

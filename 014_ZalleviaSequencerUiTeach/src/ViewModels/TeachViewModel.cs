@@ -171,13 +171,13 @@ namespace Zallevia.Sequencer.UiTeach.ViewModels
                     // The text is parsed as float and then widened to double, so "0.1" is stored
                     // as about 0.100000001490116, not as the double 0.1.
                     _inchStepValue = newValue;
-                    OnPropertyChanged(nameof(InchStepValue));
+                    OnPropertyChanged("InchStepValue");
                 }
                 else
                 {
                     ValidateDoubleValue(_inchStepValue.ToString(), out newValue);
                     _inchStepValueString = _inchStepValue.ToString(CultureInfo.CreateSpecificCulture("en-EN"));
-                    OnPropertyChanged(nameof(InchStepValue));
+                    OnPropertyChanged("InchStepValue");
                 }
             }
         }

@@ -1,6 +1,7 @@
 using Zallevia.Sequencer.Entities.Logic;
 using Zallevia.Sequencer.Entities.ProgramElements;
 using Zallevia.Sequencer.ServiceFilemanagement.Interface;
+using System;
 using System.Collections.Generic;
 using Zallevia.Windows.OpenSave;
 using Zallevia.Sequencer.Errors;
@@ -57,9 +58,12 @@ namespace Zallevia.Sequencer.ServiceFilemanagement.Service
             if (AppPath == "")
                 return FileManagementErrors.Ok;
 
-            // The project file is fetched into a new temp folder and opened from there.
+            // The project file is fetched into a new temp folder and opened from there. The project
+            // keeps it as its SaveLocation, and saving it (the download) reads its CNC programs
+            // from that file, so the folder is deleted when the program ends.
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) => Directory.Delete(folder, true);
             string path = Path.Combine(folder, AppPath + ".fcz");
             Project project;
             if (DownloadFileToPc(ip, path) != FileManagementErrors.Ok || OpenFile(path, out project) != FileManagementErrors.Ok)
