@@ -2703,7 +2703,6 @@ namespace Zallevia.Windows.OpenSave
                     {
                         data = data + Separator + Separator;
                     }
-
                 }
                 else
                 {

@@ -197,8 +197,9 @@ namespace Zallevia.Stubs
                 _step = Math.Max((int)BitConverter.ToUInt16(telegram, 58), 1);
                 _sequencerReplies = 0;
                 string file = Path.Combine(_appFolder, "PRG_" + _program.ToString("D4") + ".CSV");
-                _process = File.Exists(file) ? ProcessBusy : Ready | ProcessError;
-                _lastStep = File.Exists(file) ? File.ReadAllLines(file).Count(line => line.Length > 0) : 0;
+                bool uploaded = File.Exists(file);
+                _process = uploaded ? ProcessBusy : Ready | ProcessError;
+                _lastStep = uploaded ? File.ReadAllLines(file).Count(line => line.Length > 0) : 0;
             }
 
             if (_process != ProcessBusy)
