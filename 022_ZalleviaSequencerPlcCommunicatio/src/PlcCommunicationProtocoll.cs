@@ -1006,6 +1006,12 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
                         PlcState.ProgramRunActive = false;
                         _refreshFilesRunSequencerProgram = true;
                     }
+                    else if (_sequencerStartRequested)
+                    {
+                        // The start bit is still raised from the run before. It is lowered for this
+                        // telegram and the task stays pending, so the start goes out as a new edge.
+                        _sequencerStartRequested = false;
+                    }
                     else
                     {
                         _sequencerAbortRequested = false;

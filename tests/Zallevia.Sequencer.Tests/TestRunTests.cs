@@ -72,7 +72,7 @@ namespace Zallevia.Sequencer.Tests
         }
 
         [Fact]
-        public void ContinuousRunLocksTabsUntilDone()
+        public void ContinuousRunLocksTabsUntilDoneAndRunsAgain()
         {
             OnPlc((vm, layout, plc) =>
             {
@@ -88,6 +88,13 @@ namespace Zallevia.Sequencer.Tests
                 Assert.Equal(2, vm.CurrentProgramNum);
                 Assert.True(layout.EnableTabsAsideTest);
                 Assert.False(vm.IsRunningSequence);
+
+                // A second run on the same connection starts and finishes again.
+                vm.RunCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => vm.StatusBusy, Timeout));
+                Assert.True(SpinWait.SpinUntil(() => vm.StatusDone, Timeout));
+                Assert.Equal(Steps, vm.CurrentStepNum);
+                Assert.Equal(2, vm.CurrentProgramNum);
             });
         }
 
