@@ -146,6 +146,8 @@ namespace Zallevia.Sequencer.Entities.ProgramElements
                 }
 
                 _sequences[sequence.Index] = sequence;
+                // Edits inside the sequence mark the project unsaved.
+                sequence.SequenceChange += SequenceOnSequenceChange;
             }
 
             FireListUpdated(ListChangeType.Added, sequence);
