@@ -38,10 +38,11 @@ namespace Zallevia.Sequencer.Entities.ProgramElements
             }
             set
             {
-                // Changing the argument does not recheck Value. ValueIsOk keeps the result from
-                // the last Value assignment.
+                // Changing the argument rechecks the current Value, so ValueIsOk follows the new
+                // argument.
                 ValueChanged?.Invoke(this, null);
                 _argumentType = value;
+                CheckValue(_value);
             }
         }
 
@@ -168,6 +169,9 @@ namespace Zallevia.Sequencer.Entities.ProgramElements
                     ValueIsOk = true;
                     break;
                 case ArgumentTypes.Command:
+                    ValueIsOk = true;
+                    break;
+                case ArgumentTypes.Cnc:
                     ValueIsOk = true;
                     break;
                 default:
