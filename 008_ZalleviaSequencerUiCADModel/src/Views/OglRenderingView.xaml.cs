@@ -356,13 +356,6 @@ namespace Zallevia.Sequencer.UiCADModel.Views
           _oglRendering.RemovePosition(removedPosition);
         }
       }
-      if (notifyCollectionChangedEventArgs.Action == NotifyCollectionChangedAction.Remove)
-      {
-        foreach (IPosition oldItem in notifyCollectionChangedEventArgs.OldItems)
-        {
-          _oglRendering.RemovePosition(oldItem);
-        }
-      }
       // Reset carries no item lists, so Reset and Replace resync the whole list.
       if (notifyCollectionChangedEventArgs.Action == NotifyCollectionChangedAction.Reset
           || notifyCollectionChangedEventArgs.Action == NotifyCollectionChangedAction.Replace)
@@ -404,6 +397,7 @@ namespace Zallevia.Sequencer.UiCADModel.Views
 
       var stream = new MemoryStream();
       bitmap.Save(stream, ImageFormat.Bmp);
+      bitmap.Dispose();
 
       var bi = new BitmapImage();
       bi.BeginInit();
