@@ -68,9 +68,9 @@ namespace Zallevia.Sequencer.UiCADModel.Views.Util3d
 
         public static Ray getPickRay(double screenX, double screenY, double viewportX, double viewportY, double viewportWidth, double viewportHeight, Matrix4d viewProjectionMatrix)
         {
-            // Start point is the viewport centre at depth 0.5. The second point is the cursor at
+            // Start point is the cursor at depth 0. The second point is the cursor at
             // depth 1. Their difference becomes the direction.
-            Ray ray = new Ray(new Vector3d(viewportWidth / 2, viewportHeight / 2, 0.5f), new Vector3d(screenX, screenY, 1));
+            Ray ray = new Ray(new Vector3d(screenX, screenY, 0), new Vector3d(screenX, screenY, 1));
             ray.Origin = UnProject(ray.Origin, viewportX, viewportY, viewportWidth, viewportHeight, viewProjectionMatrix);
             ray.Direction = UnProject(ray.Direction, viewportX, viewportY, viewportWidth, viewportHeight, viewProjectionMatrix);
 
