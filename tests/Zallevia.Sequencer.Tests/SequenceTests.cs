@@ -67,6 +67,13 @@ namespace Zallevia.Sequencer.Tests
             var (container, project, editor) = EditorWithGoto();
             SequenceLineViewModel row = editor.SequenceLines[1];
             ConditionListItemViewModel first = row.Conditions.Single();
+            project.ResourceTable.GetArgumentList("Real", out ResourceType reals);
+            reals.AddArgument("Speed", out int _);
+            first.SelectedConditionResource = first.ConditionResources.First(r => r.Model?.ArgumentTypes == ArgumentTypes.Real);
+            first.SelectedComparator = first.Comparators.Single(c => c.Model.Name == "Lower Than");
+            first.SelectedConditionResource = first.ConditionResources.Single(r => r.Model == null);
+            Assert.Null(first.SelectedComparator);
+            Assert.Null(row.Model.FirstCondition.CommandType);
             first.SelectedConditionResource = first.ConditionResources.First(r => r.Model?.ArgumentTypes == ArgumentTypes.Input);
             first.SelectedComparator = first.Comparators.Single(c => c.Model.Name == "Equal");
             first.Value = "false";

@@ -683,6 +683,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                 }
             }
 
+            _selectedLogicComparatorComboBoxItem = null;
             foreach (var item in Comparators)
             {
                 // Reference equality. The backing field is set directly so the resource list is
@@ -693,6 +694,12 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
                     UpdateConditionModelComparator();
                     RaisePropertyChanged(nameof(SelectedComparator));
                 }
+            }
+            if (oldComparator != null && _selectedLogicComparatorComboBoxItem == null)
+            {
+                UpdateConditionModelComparator();
+                UpdateConditionResources();
+                RaisePropertyChanged(nameof(SelectedComparator));
             }
         }
 
