@@ -268,6 +268,7 @@ namespace OGLEngine
 				e.ResetInstanceCount();
 
 			InstanceEntities(0, Root, 0, identity);
+			instancedEntities[0].NextSibling = instancedEntities.Size;
 
 			foreach(var c in entitiesGrouped[(int)EGroup.CAMERA])
 			{
