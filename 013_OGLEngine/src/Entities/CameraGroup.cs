@@ -39,6 +39,8 @@ namespace OGLEngine.Entities
         /// </summary>
         public void ChangeSize(int width, int height)
         {
+            Width = width;
+            Height = height;
             Engine.GL.DeleteFramebuffer(fbo);
             Engine.GL.DeleteRenderbuffer(rbo);
             fbo = Engine.GL.GenFramebuffer();
