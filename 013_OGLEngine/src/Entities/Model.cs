@@ -44,7 +44,9 @@ namespace OGLEngine.Entities
 
     public Model SetData(MeshData mesh)
     {
-      return SetData(mesh.Compiled);
+      SetData(mesh.Compiled);
+      OnDataSet(mesh);
+      return this;
     }
 
     public Model SetData(CompiledMesh mesh)
