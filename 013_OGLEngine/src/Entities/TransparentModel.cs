@@ -77,7 +77,8 @@ namespace OGLEngine.Entities
 			Shader.ActivateTextureShader(Lighten);
 			Engine.GL.BindVertexArray(mesh.Vao);
 			Engine.GL.BindBuffer(Native.GLEnum.ELEMENT_ARRAY_BUFFER, mesh.Ibo);
-			Engine.GL.DrawElements(Native.GLEnum.TRIANGLES, 3, mesh.IboType, (System.IntPtr) (id * 3));
+			var indexSize = mesh.IboType == Native.GLEnum.UNSIGNED_BYTE ? 1 : mesh.IboType == Native.GLEnum.UNSIGNED_SHORT ? 2 : 4;
+			Engine.GL.DrawElements(Native.GLEnum.TRIANGLES, 3, mesh.IboType, (System.IntPtr) (id * 3 * indexSize));
 		}
 	}
 }
