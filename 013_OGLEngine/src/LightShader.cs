@@ -67,7 +67,7 @@ namespace OGLEngine
 			"mediump vec4  l1;" +
 			"highp   vec4  l2;" +
 			"mediump float dist;" +
-			"        vec3  lightColor = vec3(0, 0, 0);" +
+			"mediump vec3  lightColor = vec3(0, 0, 0);" +
 			"mediump vec3  normal     = normalize(var_normal);" +
 			"mediump vec3  lightVec;" +
 			"out_color = u_color * vec4(lightColor + var_color, 1) * texture(u_texture, var_texCoord);" +
