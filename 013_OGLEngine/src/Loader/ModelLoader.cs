@@ -23,7 +23,9 @@ namespace OGLEngine.Loader
         {
             // Needs a stream that supports Length.
             var array = new byte[s.Length];
-            s.Read(array, 0, array.Length);
+            int offset = 0, read;
+            while (offset < array.Length && (read = s.Read(array, offset, array.Length - offset)) > 0)
+                offset += read;
             return array;
         }
 
