@@ -42,8 +42,11 @@ namespace OGLEngine.Loader
             foreach (var child in Children)
             {
                 if (child == null) continue;
-                simplifiedChildren.AddLast(child.Simplify());
+                var simplified = child.Simplify();
+                if (simplified != null) simplifiedChildren.AddLast(simplified);
             }
+            Children.Clear();
+            foreach (var child in simplifiedChildren) Children.AddLast(child);
             switch (simplifiedChildren.Count)
             {
                 case 0:
