@@ -185,16 +185,16 @@ namespace OGLEngine.Math {
 		}
 
 		/// <summary>
-		/// Returns a direction only when every test agrees and none reports NO_RELATION. Results
-		/// that are all UNKNOWN map to NO_RELATION, and anything else is UNKNOWN.
+		/// Returns a direction when every directional test agrees; NO_RELATION votes do not block
+		/// it. Results with no direction map to NO_RELATION, and anything else is UNKNOWN.
 		/// </summary>
 		private static Relation GetTriangleRelation(int[] results) {
 			int unknown = results[0], aBehindB = results[1], bBehindA = results[2], noRelation = results[3];
-			if (aBehindB > 0 && bBehindA == 0 && noRelation == 0)
+			if (aBehindB > 0 && bBehindA == 0)
 				return Relation.A_BEHIND_B;
-			if (bBehindA > 0 && aBehindB == 0 && noRelation == 0)
+			if (bBehindA > 0 && aBehindB == 0)
 				return Relation.B_BEHIND_A;
-			if (unknown > 0 && aBehindB == 0 && bBehindA == 0 && noRelation == 0)
+			if (aBehindB == 0 && bBehindA == 0)
 				return Relation.NO_RELATION;
 			return Relation.UNKNOWN;
 		}
@@ -221,7 +221,7 @@ namespace OGLEngine.Math {
 			results[(int)ComputeLineIntersection(t1.p2, t1.p0, t2.p2, t2.p0)]++;
 
 			Relation result = GetTriangleRelation(results);
-			if (result != Relation.UNKNOWN)
+			if (result == Relation.A_BEHIND_B || result == Relation.B_BEHIND_A)
 				return result;
 
 			// compute point-triangle intersections
