@@ -197,13 +197,13 @@ namespace OGLEngine.Math {
 		}
 
 		/// <summary>
-		/// Adds the raw bit patterns of the components; overflow wraps in the default unchecked
-		/// context.
+		/// Adds the raw bit patterns of the components, with negative zero taken as zero; overflow
+		/// wraps in the default unchecked context.
 		/// </summary>
 		public override int GetHashCode() {
-			int hx = BitConverter.ToInt32(BitConverter.GetBytes(X), 0);
-			int hy = BitConverter.ToInt32(BitConverter.GetBytes(Y), 0);
-			int hz = BitConverter.ToInt32(BitConverter.GetBytes(Z), 0);
+			int hx = BitConverter.ToInt32(BitConverter.GetBytes(X == 0f ? 0f : X), 0);
+			int hy = BitConverter.ToInt32(BitConverter.GetBytes(Y == 0f ? 0f : Y), 0);
+			int hz = BitConverter.ToInt32(BitConverter.GetBytes(Z == 0f ? 0f : Z), 0);
 			return hx + hy + hz;
 		}
 
