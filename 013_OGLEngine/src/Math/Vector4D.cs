@@ -117,10 +117,10 @@ namespace OGLEngine.Math {
 		}
 
 		public override int GetHashCode() {
-			int hx = BitConverter.ToInt32(BitConverter.GetBytes(X), 0);
-			int hy = BitConverter.ToInt32(BitConverter.GetBytes(Y), 0);
-			int hz = BitConverter.ToInt32(BitConverter.GetBytes(Z), 0);
-			int hw = BitConverter.ToInt32(BitConverter.GetBytes(W), 0);
+			int hx = BitConverter.ToInt32(BitConverter.GetBytes(X == 0f ? 0f : X), 0);
+			int hy = BitConverter.ToInt32(BitConverter.GetBytes(Y == 0f ? 0f : Y), 0);
+			int hz = BitConverter.ToInt32(BitConverter.GetBytes(Z == 0f ? 0f : Z), 0);
+			int hw = BitConverter.ToInt32(BitConverter.GetBytes(W == 0f ? 0f : W), 0);
 			return hx + hy + hz + hw;
 		}
 
