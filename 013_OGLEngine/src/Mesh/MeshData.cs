@@ -48,7 +48,7 @@ namespace OGLEngine.Mesh
         Normals = new float[VertexCount, 3];
       for (uint i = 0; i < VertexCount; i += 3)
       {
-        ComputeNormal(Positions, i, out normal[0], out normal[1], out normal[2], false);
+        ComputeNormal(Positions, i, out normal[0], out normal[1], out normal[2], normalize);
         for (uint j = 0; j < 3; j++)
           Buffer.BlockCopy(normal, 0, Normals, ((int)i + (int)j) * 3 * sizeof(float), 3 * sizeof(float));
       }
