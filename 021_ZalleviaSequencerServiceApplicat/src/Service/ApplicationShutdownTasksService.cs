@@ -108,7 +108,9 @@ namespace Zallevia.Sequencer.ServiceApplicationShutdownTask.Service
             _taskCurrentLevel = 0;
             _tasksCurrentLevelFinishedCounter = 0;
             _totalTasksCurrentLevel = 0;
-            // Started flags stay set and jobs already running are not stopped.
+            // Started flags are cleared so a later start launches every level again; jobs already
+            // running are not stopped.
+            _shutdownTasks.Keys.ToList().ForEach(level => _shutdownTasks[level].ForEach(task => task.Started = false));
             _callback.Invoke(false);
         }
 
@@ -129,17 +131,20 @@ namespace Zallevia.Sequencer.ServiceApplicationShutdownTask.Service
                 callback.Invoke(true);
                 return;
             }
-            _totalTasksCurrentLevel = 0;
-            _tasksCurrentLevelFinishedCounter = 0;
-            _taskCurrentLevel = _shutdownTasks.Keys.Min();
-
-            // Start first tasks with the lowest level
-            _shutdownTasks[_shutdownTasks.Keys.Min()].ForEach(task =>
+            lock (_mutex)
             {
-                _totalTasksCurrentLevel++;
-                task.Started = true;
-                new System.Threading.Tasks.Task(task.Task).Start();
-            });
+                _totalTasksCurrentLevel = 0;
+                _tasksCurrentLevelFinishedCounter = 0;
+                _taskCurrentLevel = _shutdownTasks.Keys.Min();
+
+                // Start first tasks with the lowest level
+                _shutdownTasks[_shutdownTasks.Keys.Min()].ForEach(task =>
+                {
+                    _totalTasksCurrentLevel++;
+                    task.Started = true;
+                    new System.Threading.Tasks.Task(task.Task).Start();
+                });
+            }
         }
     }
 }
