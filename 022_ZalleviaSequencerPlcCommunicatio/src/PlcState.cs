@@ -131,7 +131,19 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
         /// </summary>
         public EventHandler<DataChangeType> DataChangedEvent;
 
-        public OpMode CurrentOpMode { get; set; }
+        public OpMode CurrentOpMode
+        {
+            get { return _currentOpMode; }
+            set
+            {
+                if (_currentOpMode == value)
+                {
+                    return;
+                }
+                _currentOpMode = value;
+                DataChangedEvent?.Invoke(this, DataChangeType.PropertyCurrentOpMode);
+            }
+        }
 
         public bool Enabled
         {
