@@ -35,11 +35,6 @@ namespace Zallevia.Sequencer.UiCADModel.Views.Util3d
             this.CullFacing = !frontAndBack;
 
             this.ComputeNormals(false, false);
-            // Overwrites the computed normals of the first three vertices only, setting them to
-            // the normal computed for the second triangle.
-            Normals[0, 0] = Normals[3, 0]; Normals[0, 1] = Normals[3, 1]; Normals[0, 2] = Normals[3, 2];
-            Normals[1, 0] = Normals[3, 0]; Normals[1, 1] = Normals[3, 1]; Normals[1, 2] = Normals[3, 2];
-            Normals[2, 0] = Normals[3, 0]; Normals[2, 1] = Normals[3, 1]; Normals[2, 2] = Normals[3, 2];
         }
     }
 }
