@@ -4,6 +4,7 @@ using Unity;
 using Zallevia.Sequencer.Entities.Logic;
 using Zallevia.Sequencer.Entities.Logic.Enums;
 using Zallevia.Sequencer.Entities.ProgramElements;
+using Zallevia.Sequencer.Errors;
 using Zallevia.Sequencer.ServiceFilemanagement.Interface;
 using Zallevia.Sequencer.Shared.Events;
 using Zallevia.Sequencer.UiResourcesInputs.ViewModels;
@@ -39,6 +40,9 @@ namespace Zallevia.Sequencer.Tests
             TimerListElementViewModel row = Assert.Single(timers.Timers);
             Assert.Equal("Timer 1", row.Name);
             Assert.False(project.Saved);
+            project.ResourceTable.GetArgumentList("Timer", out ResourceType timerList);
+            Assert.Equal(EntitiesErrors.TypNichtVeraenderlich, timerList.SetNewIndex(row.Model, 3));
+            Assert.Equal(2, timerList.GetListOfFreeIndex().First());
 
             project.ProjectSaved();
             row.DefaultValue = "250";
@@ -49,7 +53,6 @@ namespace Zallevia.Sequencer.Tests
             timers.SelectedTimer = row;
             events.GetEvent<DeleteResourceEvent>().Publish(ArgumentTypes.Timer);
             Assert.Empty(timers.Timers);
-            project.ResourceTable.GetArgumentList("Timer", out ResourceType timerList);
             Assert.Empty(timerList.ArgumentList);
         }
 
@@ -67,6 +70,8 @@ namespace Zallevia.Sequencer.Tests
 
             Assert.Equal(5, sixth.Model.Index);
             Assert.False(project.Saved);
+            project.ResourceTable.GetArgumentList("Input", out ResourceType inputList);
+            Assert.False(inputList.DeleteArgument(6));
         }
     }
 }

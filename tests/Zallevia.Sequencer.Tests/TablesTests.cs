@@ -49,6 +49,11 @@ namespace Zallevia.Sequencer.Tests
             Assert.False(project.Saved);
             Start.SaveAndOpen(files, project).CoordinateTable.GetArguments("Offset", out CoordinateType read);
             Assert.Equal(12.5, read.X);
+
+            var limits = new CoordinateType("SoftwareLimits", 1, 2, 3);
+            project.CoordinateTable.SetArgument(limits);
+            Assert.Equal(EntitiesErrors.NoErrors, project.CoordinateTable.GetArguments("SoftwareLimits", out CoordinateType kept));
+            Assert.Same(limits, kept);
         }
 
         [Fact]

@@ -25,12 +25,11 @@ namespace Zallevia.Sequencer.Entities.Logic
             switch (coordinateType.Types)
             {
                 case CoordinateTypes.HardwareLimits:
-                    // Dictionary.Add throws on a second HardwareLimits or Offset.
+                    // Dictionary.Add throws on a second coordinate of the same kind.
                     _dictionaryCoordinateTypes.Add(coordinateType.Types, coordinateType);
                     break;
                 case CoordinateTypes.SoftwareLimits:
-                    // SoftwareLimits is not kept, so GetArguments reports NoSuchArgTypeInTable for
-                    // it. Its changes still raise ResourceUpdate.
+                    _dictionaryCoordinateTypes.Add(coordinateType.Types, coordinateType);
                     break;
                 case CoordinateTypes.Offset:
                     _dictionaryCoordinateTypes.Add(coordinateType.Types, coordinateType);

@@ -171,14 +171,7 @@ namespace Zallevia.Sequencer.Entities.Logic
                 return EntitiesErrors.IndexBelegt;
             }
 
-            // The old slot is cleared before the new one is set. IsOccupied has already treated a
-            // negative position as occupied.
-            lock (_argumentTypes)
-            {
-                _argumentTypes[argumentType.Index] = null;
-                _argumentTypes[positon] = argumentType;
-            }
-
+            var oldIndex = argumentType.Index;
 
             // ReSharper disable once SwitchStatementMissingSomeCases
             switch (Types)
@@ -207,6 +200,14 @@ namespace Zallevia.Sequencer.Entities.Logic
                 default:
                     throw new ArgumentOutOfRangeException();
             }
+
+            // The slots change only for a movable type. The old slot is cleared before the new one
+            // is set. IsOccupied has already treated a negative position as occupied.
+            lock (_argumentTypes)
+            {
+                _argumentTypes[oldIndex] = null;
+                _argumentTypes[positon] = argumentType;
+            }
             FireTypeUpdated(ListChangeType.Update, argumentType);
             return EntitiesErrors.NoError;
         }
@@ -217,9 +218,9 @@ namespace Zallevia.Sequencer.Entities.Logic
         public bool DeleteArgument(int index)
         {
 
-            // Accepts 1..MaxIndex, the range the free-index search uses. The Deleted event carries
-            // the argument before its slot is cleared.
-            if (index > MaxIndex || index < 1)
+            // Accepts 1..MaxIndex, the range the free-index search uses; an empty slot is refused.
+            // The Deleted event carries the argument before its slot is cleared.
+            if (index > MaxIndex || index < 1 || IsOccupied(index) == false)
             {
                 return false;
             }
@@ -301,108 +302,113 @@ namespace Zallevia.Sequencer.Entities.Logic
         /// </summary>
         private bool GenerateArguments(int index, string name)
         {
-            // Also refuses negative indices, which is how the -1 from GetFreeIndex ends in false.
-            if (IsOccupied(index))
-            {
-                return false;
-            }
-
-
-            // Each type creates its own class carrying this table's Id. A type not listed throws.
-            switch (Types)
-            {
-                case ArgumentTypes.Label:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Label(name, ArgumentTypes.Label, Id, index);
-                    }
-
-                    break;
-                case ArgumentTypes.Input:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Input(name, ArgumentTypes.Input, Id, index);
-                    }
-                    break;
-                case ArgumentTypes.Output:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Output(name, ArgumentTypes.Output, Id, index);
-                    }
-                    break;
-                case ArgumentTypes.Flag:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Flag(name, ArgumentTypes.Flag, Id, index);
-                    }
-                    break;
-                case ArgumentTypes.Integer:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Integer(name, ArgumentTypes.Integer, Id, index);
-                    }
-                    break;
-                case ArgumentTypes.Real:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Real(name, ArgumentTypes.Real, Id, index);
-                    }
-                    break;
-                case ArgumentTypes.Timer:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Timer(name, ArgumentTypes.Timer, Id, index);
-                    }
-                    break;
-                case ArgumentTypes.Position:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Position(name, ArgumentTypes.Position, Id, index);
-                    }
-                    break;
-                case ArgumentTypes.Offset:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Offset(name, ArgumentTypes.Offset, Id, index);
-                    }
-                    break;
-                case ArgumentTypes.Pallete:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Pallete(name, ArgumentTypes.Pallete, Id, index);
-                    }
-                    break;
-                case ArgumentTypes.Command:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Command(name, ArgumentTypes.Command, Id, index);
-                    }
-                    break;
-                case ArgumentTypes.Program:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Program(name, ArgumentTypes.Program, Id, index);
-                    }
-                    break;
-                case ArgumentTypes.Cnc:
-                    lock (_argumentTypes)
-                    {
-                        _argumentTypes[index] = new Cnc(name, ArgumentTypes.Cnc, Id, index);
-                    }
-                    break;
-                default:
-                    throw new ArgumentOutOfRangeException();
-            }
-
-            // The Added event fires before this table subscribes to the argument's changes.
-            // Handlers run while the lock is held.
+            // The check and the store are made under one lock, so two adds can never both take
+            // one slot.
             lock (_argumentTypes)
             {
-                FireTypeUpdated(ListChangeType.Added, _argumentTypes[index]);
-                _argumentTypes[index].ArgumentChange += OnArgumentChange;
-            }
+                // Also refuses negative indices, which is how the -1 from GetFreeIndex ends in false.
+                if (IsOccupied(index))
+                {
+                    return false;
+                }
 
-            return true;
+
+                // Each type creates its own class carrying this table's Id. A type not listed throws.
+                switch (Types)
+                {
+                    case ArgumentTypes.Label:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Label(name, ArgumentTypes.Label, Id, index);
+                        }
+
+                        break;
+                    case ArgumentTypes.Input:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Input(name, ArgumentTypes.Input, Id, index);
+                        }
+                        break;
+                    case ArgumentTypes.Output:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Output(name, ArgumentTypes.Output, Id, index);
+                        }
+                        break;
+                    case ArgumentTypes.Flag:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Flag(name, ArgumentTypes.Flag, Id, index);
+                        }
+                        break;
+                    case ArgumentTypes.Integer:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Integer(name, ArgumentTypes.Integer, Id, index);
+                        }
+                        break;
+                    case ArgumentTypes.Real:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Real(name, ArgumentTypes.Real, Id, index);
+                        }
+                        break;
+                    case ArgumentTypes.Timer:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Timer(name, ArgumentTypes.Timer, Id, index);
+                        }
+                        break;
+                    case ArgumentTypes.Position:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Position(name, ArgumentTypes.Position, Id, index);
+                        }
+                        break;
+                    case ArgumentTypes.Offset:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Offset(name, ArgumentTypes.Offset, Id, index);
+                        }
+                        break;
+                    case ArgumentTypes.Pallete:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Pallete(name, ArgumentTypes.Pallete, Id, index);
+                        }
+                        break;
+                    case ArgumentTypes.Command:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Command(name, ArgumentTypes.Command, Id, index);
+                        }
+                        break;
+                    case ArgumentTypes.Program:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Program(name, ArgumentTypes.Program, Id, index);
+                        }
+                        break;
+                    case ArgumentTypes.Cnc:
+                        lock (_argumentTypes)
+                        {
+                            _argumentTypes[index] = new Cnc(name, ArgumentTypes.Cnc, Id, index);
+                        }
+                        break;
+                    default:
+                        throw new ArgumentOutOfRangeException();
+                }
+
+                // The Added event fires before this table subscribes to the argument's changes.
+                // Handlers run while the lock is held.
+                lock (_argumentTypes)
+                {
+                    FireTypeUpdated(ListChangeType.Added, _argumentTypes[index]);
+                    _argumentTypes[index].ArgumentChange += OnArgumentChange;
+                }
+
+                return true;
+            }
         }
 
         private void OnArgumentChange(object sender, ArgumentChangeEventArgs argumentChangeEventArgs)

@@ -129,15 +129,15 @@ namespace Zallevia.Sequencer.Entities.ProgramElements
                     break;
                 case ArgumentTypes.Input:
                     bool i;
-                    ValueIsOk = bool.TryParse(value, out i);
+                    ValueIsOk = bool.TryParse(value, out i) || value == "1" || value == "0";
                     break;
                 case ArgumentTypes.Output:
                     bool o;
-                    ValueIsOk = bool.TryParse(value, out o);
+                    ValueIsOk = bool.TryParse(value, out o) || value == "1" || value == "0";
                     break;
                 case ArgumentTypes.Flag:
                     bool fl;
-                    ValueIsOk = bool.TryParse(value, out fl);
+                    ValueIsOk = bool.TryParse(value, out fl) || value == "1" || value == "0";
                     break;
                 case ArgumentTypes.Integer:
                     short s;
