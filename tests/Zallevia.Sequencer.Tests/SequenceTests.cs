@@ -76,6 +76,8 @@ namespace Zallevia.Sequencer.Tests
             Assert.Null(row.Model.FirstCondition.CommandType);
             first.SelectedConditionResource = first.ConditionResources.First(r => r.Model?.ArgumentTypes == ArgumentTypes.Input);
             first.SelectedComparator = first.Comparators.Single(c => c.Model.Name == "Equal");
+            first.Value = "1";
+            Assert.True(row.Model.FirstCondition.ValueIsOk);
             first.Value = "false";
             row.AddConditionCommand.Execute();
             ConditionListItemViewModel second = row.Conditions[1];
@@ -208,12 +210,21 @@ namespace Zallevia.Sequencer.Tests
         [Fact]
         public void ClearingTheOperationTypeDropsTheOperation()
         {
-            SequenceLineViewModel row = EditorWithGoto().editor.SequenceLines[1];
+            var (_, project, editor) = EditorWithGoto();
+            SequenceLineViewModel row = editor.SequenceLines[1];
 
             row.SelectedOperationType = row.OperationTypes.First();
             row.SelectedOperationResourceType = null;
 
             Assert.Null(row.Model.Operation);
+
+            project.ResourceTable.GetArgumentList("Real", out ResourceType reals);
+            reals.AddArgument("Speed", out int _);
+            row.SelectedAfterOperationType = row.AfterOperationTypes.Single(t => t.Model?.Name == "Let");
+            row.SelectedAfterOperationResourceType = row.AfterOperationResourceTypes.First(r => r.Model?.ArgumentTypes == ArgumentTypes.Real);
+            row.SelectedAfterOperationType = row.AfterOperationTypes.First();
+            Assert.Null(row.Model.AfterOperation);
+            Assert.False(row.SelectedAfterOperationResourceHasValueIsNumber);
         }
     }
 }

@@ -405,7 +405,7 @@ namespace Zallevia.Sequencer.UiSequence.ViewModels
         {
             get
             {
-                if (SelectedAfterOperationResourceType == null)
+                if (SelectedAfterOperationResourceType == null || SelectedAfterOperationType?.Model == null)
                 {
                     return false;
                 }
