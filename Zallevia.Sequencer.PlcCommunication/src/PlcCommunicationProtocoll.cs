@@ -821,11 +821,12 @@ namespace Zallevia.Sequencer.PlcCommunication.Communication
 
             // Get next Task
             if (_inchTask == null && _jogTask == null && _runSequencerProgramTask == null && _driveToPositionTask == null &&
+                _homingTask == null && _runCncProgramTask == null &&
                 _toggle && !_driveToPositionInProgress && !_inchInProgress && !_jogInProgress)
             {
-                // A new task is taken only when no jog, inch, point-to-point or sequencer-program
-                // task is pending or in progress, and only on a toggle-true call. The _pause check
-                // inside also skips the call right after a completion.
+                // A new task is taken only when no jog, inch, point-to-point, homing,
+                // sequencer-program or CNC task is pending or in progress, and only on a toggle-true
+                // call. The _pause check inside also skips the call right after a completion.
                 lock (_plcTaskQueue)
                 {
                     if (_plcTaskQueue.Count > 0 && !_pause)

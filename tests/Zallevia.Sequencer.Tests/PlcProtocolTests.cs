@@ -44,5 +44,20 @@ namespace Zallevia.Sequencer.Tests
             protocol.ReadCyclicMessage(Reply(30));
             Assert.Equal(0, ControlWord(protocol.CreateCyclicMessage()));
         }
+
+        [Fact]
+        public void HomingWaitsForItsModeBeforeTheNextTask()
+        {
+            var protocol = new PlcCommunicationProtocoll();
+            protocol.AddHomeTask();
+            protocol.AddJogTask(PlcAxis.X, 1, 1, 1, true);
+
+            for (int telegram = 0; telegram < 3; telegram++)
+            {
+                protocol.ReadCyclicMessage(Reply(50));
+                Assert.Equal(20, protocol.CreateCyclicMessage()[8]);
+            }
+            Assert.True(protocol.PlcState.IsHoming);
+        }
     }
 }

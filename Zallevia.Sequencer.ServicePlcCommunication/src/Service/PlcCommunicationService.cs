@@ -19,8 +19,8 @@ namespace Zallevia.Sequencer.ServicePlcCommunication.Service
         /// </summary>
         private bool _appEnded;
         /// <summary>
-        /// Replaced on each successful connect. The previous loop thread is neither joined nor
-        /// stopped here.
+        /// Replaced on each successful connect. A loop whose thread is no longer this one ends on
+        /// its next check, so only one loop sends and reads.
         /// </summary>
         private Thread _plcMessageThread;
 
@@ -297,7 +297,7 @@ namespace Zallevia.Sequencer.ServicePlcCommunication.Service
         /// </summary>
         private void MessageLoop()
         {
-            while (_appEnded == false)
+            while (_appEnded == false && _plcMessageThread == Thread.CurrentThread)
             {
                 // Any state other than Connected or Reconnecting ends the thread. Only a later
                 // successful Connect starts a new one.
