@@ -146,6 +146,7 @@ namespace Zallevia.Windows.Tcp.Communication
         public byte[] Read(int size)
         {
             var buffer = new byte[size];
+            var received = 0;
             var errorState = SocketError.NotConnected;
             if (_client == null)
             {
@@ -165,7 +166,14 @@ namespace Zallevia.Windows.Tcp.Communication
                         return null;
                     }
 
-                    _client.Receive(buffer, 0, size, SocketFlags.None, out errorState);
+                    // A stream may deliver the bytes in parts. A part of 0 bytes means the peer
+                    // closed, and a timeout ends the reading too.
+                    int count;
+                    do
+                    {
+                        count = _client.Receive(buffer, received, size - received, SocketFlags.None, out errorState);
+                        received += count;
+                    } while (count > 0 && received < size && errorState == SocketError.Success);
                 }
             }
 
@@ -175,7 +183,8 @@ namespace Zallevia.Windows.Tcp.Communication
                 Disconnect();
                 return null;
             }
-            else if (errorState.HasFlag(SocketError.ConnectionReset) ||
+            else if (received < size ||
+                     errorState.HasFlag(SocketError.ConnectionReset) ||
                      errorState.HasFlag(SocketError.HostDown)        ||
                      errorState.HasFlag(SocketError.HostUnreachable) ||
                      errorState.HasFlag(SocketError.NetworkDown)     ||
@@ -183,6 +192,7 @@ namespace Zallevia.Windows.Tcp.Communication
                      errorState.HasFlag(SocketError.Disconnecting)      ||
                      errorState.HasFlag(SocketError.Shutdown))
             {
+                // Too few bytes count as no response, like a lost connection.
                 this.ConnectionState = ConnectionState.Disconnected;
                 this.ConnectionError?.Invoke(this, ConnectionErrorType.NoResponseFromPlc);
                 Disconnect();
@@ -218,6 +228,10 @@ namespace Zallevia.Windows.Tcp.Communication
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                // Reported like a refused connect, so the state leaves Connecting.
+                Disconnect(_client);
+                this.ConnectionError?.Invoke(this, ConnectionErrorType.ConnectionDenied);
+                callback.Invoke(false);
             }
         }
 

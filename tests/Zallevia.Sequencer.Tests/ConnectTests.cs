@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Unity;
 using Zallevia.Scan;
@@ -15,6 +16,7 @@ using Zallevia.Sequencer.ServiceScanNetwork.Interface;
 using Zallevia.Sequencer.UiStatusBar.ViewModels;
 using Zallevia.Sys.Persistance;
 using Zallevia.Windows.Ftp;
+using Zallevia.Windows.Tcp.Communication;
 using Xunit;
 using Zallevia.Stubs;
 
@@ -104,6 +106,32 @@ namespace Zallevia.Sequencer.Tests
 
             Assert.True(error.Wait(2000));
             Assert.Equal(ConnectionState.Disconnected, plc.ConnectionState);
+
+            // An address that is no IP address is refused the same way.
+            error.Reset();
+            plc.Connect(Configuration("plc"));
+            Assert.True(error.Wait(2000));
+            Assert.Equal(ConnectionState.Disconnected, plc.ConnectionState);
+        }
+
+        [Fact]
+        public void ReplyCutShortIsNoResponse()
+        {
+            var listener = new TcpListener(IPAddress.Parse("127.0.0.6"), 0);
+            listener.Start();
+            var connection = new WindowsSocketConnection();
+            var connected = new ManualResetEventSlim();
+            connection.ConnectAsync(new ConnectionConfiguration { ConnectionAddress = "127.0.0.6", ConnectionPort = ((IPEndPoint)listener.LocalEndpoint).Port },
+                success => connected.Set());
+            using (TcpClient peer = listener.AcceptTcpClient())
+            {
+                Assert.True(connected.Wait(2000));
+                peer.GetStream().Write(new byte[] { 1, 2 }, 0, 2);
+            }
+            listener.Stop();
+
+            Assert.Null(connection.Read(5));
+            Assert.Equal(ConnectionState.Disconnected, connection.ConnectionState);
         }
 
         [Fact]
