@@ -21,9 +21,11 @@ namespace Zallevia.Prism.Interactions.Progress
             var notification = context.Context;
 
             var dialog = InteractionDialogBase.FindDialog(AssociatedObject);
-            // Nothing happens if no dialog is shown.
+            // Nothing happens if no dialog is shown. Closing the dialog lets its Closed handler
+            // detach itself and end the showing once, before the dialog is removed.
             if (dialog != null)
             {
+                ((InteractionDialogBase)dialog).Close();
                 AssociatedObject.Children.Remove(dialog);
             }
         }    
