@@ -48,8 +48,11 @@ namespace OGLEngine
 		"}";
 		
 		/// <summary>
-		/// The final color multiplies u_color, the summed light with alpha 1, and the texture
-		/// sample. Output alpha is therefore u_color alpha times texture alpha.
+		/// Point lights hold pairs too: position and range, then color and attenuation. A point
+		/// light fades from its full color at its position to none at its range, with the
+		/// attenuation as exponent. The final color multiplies u_color, the summed light with
+		/// alpha 1, and the texture sample. Output alpha is therefore u_color alpha times texture
+		/// alpha.
 		/// </summary>
 		private const string fsSource =
 			"SHADER_VERSION" +
@@ -70,6 +73,13 @@ namespace OGLEngine
 			"mediump vec3  lightColor = vec3(0, 0, 0);" +
 			"mediump vec3  normal     = normalize(var_normal);" +
 			"mediump vec3  lightVec;" +
+			"for(i = 0; i < u_pointLightCount; i += 2) {" +
+			"l2 = u_pointLights[i];" +
+			"l1 = u_pointLights[i + 1];" +
+			"lightVec = l2.xyz - var_pos;" +
+			"dist = length(lightVec);" +
+			"lightColor += max(dot(normal, lightVec / dist), 0.0) * pow(max(1.0 - dist / l2.w, 0.0), l1.w) * l1.rgb;" +
+			"}" +
 			"out_color = u_color * vec4(lightColor + var_color, 1) * texture(u_texture, var_texCoord);" +
 		"}";
 		
